@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System;
 using Android.Support.V7.Widget;
 using Android.Support.V4.Widget;
-using Android.Icu.Text;
 using Android.Content;
 using Android.Support.V4.View;
 using Android.Net;
@@ -13,7 +12,6 @@ using Android.Views;
 using Newtonsoft.Json;
 using Android.Animation;
 using System.Linq;
-using Android.Graphics.Drawables;
 using Android.Text;
 using Android.Views.Animations;
 using Android.Views.InputMethods;
@@ -452,7 +450,7 @@ namespace brasaren
         {
             if (!Globalfunction.isonline(this))
             {
-               SetContentView(Resource.Layout.Nointernet);
+               SetContentView(Resource.Layout.nointernet);
                 Button _butretry = FindViewById<Button>(Resource.Id.butretry);
                 _butretry.Click += Butretry_Click;
                 return;

@@ -4,16 +4,13 @@ using System.Linq;
 using Android.App;
 using Android.Content;
 using Android.Graphics;
-using Android.Media;
 using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Android.Support.V7.Widget;
 
-using Translate;
 using Android.Support.V4.App;
-using Android.Support.V4.Content;
 using Android.Webkit;
 
 namespace brasaren

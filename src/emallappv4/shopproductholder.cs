@@ -5,10 +5,8 @@ using Android.Views;
 using Android.Widget;
 using Android.App;
 using Android.Content;
-using Android.Support.V4.Content;
 using Android.Support.V4.App;
 using Android.Util;
-using Android.Text.Method;
 
 namespace brasaren
 {

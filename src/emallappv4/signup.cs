@@ -168,7 +168,7 @@ namespace brasaren
 
             _progress = ProgressDialog.Show(this, "", "لطفا کمی صبر کنید");
 
-            string xres = await DownloadData.register_confirmcode(this, confirmcode0:confirmcode, ismobile: ismobile, emailmobile: emailmobile);
+            string xres = await DownloadData.register_confirmcode(this, confirmcode:confirmcode, ismobile: ismobile, emailmobile: emailmobile);
             _progress.Cancel();
             if (xres == "error")
             {
@@ -232,7 +232,7 @@ namespace brasaren
                 return;
             _progress = ProgressDialog.Show(this, "", "لطفا کمی صبر کنید");
 
-            string xres = await DownloadData.register_emailmobile(this, emailmobile: emailmobile,  confirmcode: confirmcode, fullname: _txtfullname.Text, password: _txtpass.Text, ismobile: ismobile);
+            string xres = await DownloadData.register_emailmobile(this, emailmobile: emailmobile,  confirmcode: confirmcode, fullname: _txtfullname.Text, pass: _txtpass.Text, ismobile: ismobile);
             _progress.Cancel();
             if (xres == "error")
             {

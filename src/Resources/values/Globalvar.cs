@@ -11,7 +11,6 @@ using System.IO;
 using Newtonsoft.Json;
 using Android.Content.Res;
 using Android.Provider;
-using emallsapp;
 using Android.Webkit;
 
 namespace brasaren

@@ -8,17 +8,11 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using Android.Support.V7.Widget;
-using Java.Interop;
 using System.Drawing;
 using Android.Graphics;
-using Android.Support.V7.Widget.Util;
 using static Android.Support.V7.Widget.RecyclerView;
 using Newtonsoft.Json;
 using Android.Util;
-using Android.Graphics.Drawables;
-using Com.Bumptech.Glide.Load.Resource.Gif;
-using Com.Bumptech.Glide;
-using Com.Bumptech.Glide.Signature;
 using Java.IO;
 
 namespace brasaren

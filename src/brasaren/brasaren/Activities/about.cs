@@ -6,8 +6,6 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Widget;
 using Android.Support.V7.App;
-using Android.Gms.Extensions;
-using Com.Google.Android.Gms.Tasks;
 using Android.Support.V7.Widget;
 
 namespace brasaren

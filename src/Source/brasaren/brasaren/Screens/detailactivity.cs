@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Content;
 using Android.Util;
-using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Widget;
 using Android.Support.V7.Widget;
