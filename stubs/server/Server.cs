@@ -159,7 +159,8 @@ public class Server : IDisposable
 
     static object ItemOut(Item i) => new
     {
-        i.ID, i.Title, i.Title2, offercount = (short)i.OfferCount(), minprice = i.MinPrice(), maxprice = i.MaxPrice(),
+        i.ID, i.Title, i.Title2, offercount = (short)i.OfferCount(), minprice = i.MinPrice(),
+        maxprice = i.OfferCount() > 0 ? i.MaxPrice() : i.offers.Select(o => o.price).DefaultIfEmpty(0).Max(),   // none priced: the last price
         i.pprice, i.imgurl, Thumblist = i.thumbs
     };
 
