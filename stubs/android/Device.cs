@@ -389,7 +389,7 @@ namespace StandIn
             Do(() =>
             {
                 if (view is SearchView search) search.SetQuery(text, false);
-                else if (view is TextView t) t.Text = text;
+                else if (view is TextView t) { t.Error = null; t.Text = text; }   // typing clears a shown error, as Android's TextView does
                 else throw new InvalidOperationException(Describe(view) + " takes no text");
             });
         }
