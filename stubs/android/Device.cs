@@ -190,6 +190,14 @@ namespace StandIn
         public static string Model => "Galaxy A50";
         public static Android.Util.DisplayMetrics Display { get; } = new Android.Util.DisplayMetrics();
         static bool _online = true;
+        static readonly System.Net.IWebProxy SystemProxy = System.Net.WebRequest.DefaultWebProxy;
+        sealed class NoNetwork : System.Net.IWebProxy   // offline: the app's requests find no way out
+        {
+            public System.Net.ICredentials Credentials { get; set; }
+            public Uri GetProxy(Uri destination) => new Uri("http://127.0.0.1:9/");
+            public bool IsBypassed(Uri host) => false;
+        }
+
         /// <summary>Airplane mode: kept in the data folder, as the device keeps it between app starts.</summary>
         public static bool Online
         {
@@ -199,6 +207,7 @@ namespace StandIn
                 _online = value;
                 var flag = Path.Combine(DataDir, "offline");
                 if (value) File.Delete(flag); else File.WriteAllText(flag, "");
+                System.Net.WebRequest.DefaultWebProxy = value ? SystemProxy : new NoNetwork();
             }
         }
         public static bool SpeechRecognizerInstalled { get; set; } = true;
@@ -222,7 +231,7 @@ namespace StandIn
             Toasts.Clear(); Outside.Clear(); Records.Clear();
             _printedToasts = _printedOutside = _printedRecords = 0;
             _speechCaller = null;
-            _online = !File.Exists(Path.Combine(dataDir, "offline"));
+            Online = !File.Exists(Path.Combine(dataDir, "offline"));
             SpeechRecognizerInstalled = true;
             var idFile = Path.Combine(dataDir, "android_id");
             if (!File.Exists(idFile)) File.WriteAllText(idFile, Guid.NewGuid().ToString("N").Substring(0, 16));
