@@ -267,7 +267,7 @@ namespace brasaren
             scaleDownAnim.SetDuration(duration);
             scaleDownAnim.Update += Animator_Update_cat;
             scaleDownAnim.Start();
-            _llshowmore.Tag = "down";
+            _llshowmore.Tag = "up";
 
         }
         private void hidecat(int duration=300)

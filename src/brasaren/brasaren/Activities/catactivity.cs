@@ -144,6 +144,8 @@ namespace brasaren
         }
 
 
+        internal void catclick(tblCategory c) { if (c.islast) loadListActivity(c.ID); else LoadList(c.ID); }
+
         private void goto_parent()
         {
             LoadList(_grandfatherid);

@@ -53,6 +53,7 @@ namespace brasaren
                     return; 
                 }
             }
+            else if (_context is catactivity cat) { cat.catclick(_lsTblCategories[position]); }
             else {
                 Intent trt = new Intent(_context, typeof(ListActivity));
                 trt.PutExtra("catid", _lsTblCategories[position].ID);
