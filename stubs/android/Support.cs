@@ -50,6 +50,7 @@ namespace Android.Support.V7.Widget
         Adapter _adapter;
         LayoutManager _layout;
         bool _layoutPending;
+        readonly List<(ViewHolder holder, int type)> _holders = new List<(ViewHolder, int)>();
 
         public Adapter GetAdapter() => _adapter;
         internal LayoutManager GetLayout() => _layout;
@@ -59,16 +60,18 @@ namespace Android.Support.V7.Widget
             _adapter?.Attached.Remove(this);
             _adapter = adapter;
             adapter?.Attached.Add(this);
+            _holders.Clear();
             RequestLayout();
         }
 
         public void SetLayoutManager(LayoutManager layout)
         {
             _layout = layout;
+            _holders.Clear();
             RequestLayout();
         }
 
-        public void SmoothScrollToPosition(int position) => ScrollY = 0;
+        public void SmoothScrollToPosition(int position) { ScrollY = 0; RequestLayout(); }   // the rows come back into view
         public void SmoothScrollBy(int dx, int dy) => ScrollY += dy;
 
         internal void RequestLayout()
@@ -86,12 +89,19 @@ namespace Android.Support.V7.Widget
             var adapter = _adapter;
             for (int position = 0; position < adapter.ItemCount; position++)
             {
-                var holder = adapter.OnCreateViewHolder(this, adapter.GetItemViewType(position));
+                int type = adapter.GetItemViewType(position);
+                if (position >= _holders.Count || _holders[position].type != type)   // else the holder is rebound, as recycled
+                {
+                    var created = (adapter.OnCreateViewHolder(this, type), type);
+                    if (position < _holders.Count) _holders[position] = created; else _holders.Add(created);
+                }
+                var holder = _holders[position].holder;
                 holder.AdapterPosition = position;
                 adapter.OnBindViewHolder(holder, position);
                 if (adapter != _adapter) return;
                 if (holder.ItemView.ParentGroup == null) AddView(holder.ItemView);
             }
+            _holders.RemoveRange(adapter.ItemCount, _holders.Count - adapter.ItemCount);
         }
     }
 

@@ -144,7 +144,17 @@ namespace brasaren
         }
 
 
-        internal void catclick(tblCategory c) { if (c.islast) loadListActivity(c.ID); else LoadList(c.ID); }
+        internal void catclick(tblCategory category)
+        {
+            if (category.islast)
+            {
+                loadListActivity(category.ID);
+            }
+            else
+            {
+                LoadList(category.ID);
+            }
+        }
 
         private void goto_parent()
         {
