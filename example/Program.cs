@@ -19,9 +19,10 @@ var address = new brasaren.tblwebsiteaddress { mainaddress = server, starttime =
 Device.AppContext.GetSharedPreferences("Norrario", FileCreationMode.Private).Edit()
     .PutString("extraaddress", JsonConvert.SerializeObject(new[] { address })).Commit();
 
+// a person takes about a second over each step: the device's time goes on meanwhile
 void Step(Action action)
 {
-    try { action(); }
+    try { action(); Device.Wait(1000); }
     catch (Exception e) { Console.WriteLine("! " + e.Message); }
     Console.Write(Device.Screen());
 }

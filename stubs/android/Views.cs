@@ -57,7 +57,9 @@ namespace Android.Views
         public Android.OS.IBinder WindowToken => null;
         public ViewTreeObserver ViewTreeObserver => _observer ??= RootView == this ? new ViewTreeObserver() : RootView.ViewTreeObserver;
         public int Width => LayoutParameters != null && LayoutParameters.Width > 0 ? LayoutParameters.Width : 0;
-        public int Height => LayoutParameters != null && LayoutParameters.Height > 0 ? LayoutParameters.Height : 0;
+        /// <summary>No renderer measures here: a fixed height, else a line for a leaf view and its children's for a group.</summary>
+        public int Height => Visibility == ViewStates.Gone ? 0 : LayoutParameters != null && LayoutParameters.Height > 0 ? LayoutParameters.Height : ContentHeight;
+        internal virtual int ContentHeight => (int)(48 * Device.Display.Density);
         public int Left => 0;
         public int Top => 0;
         internal int BackgroundResource { get; private set; }
@@ -139,6 +141,8 @@ namespace Android.Views
         }
 
         internal virtual bool IsChildShown(View child) => true;
+        internal override int ContentHeight => this is Android.Widget.LinearLayout { Orientation: Android.Widget.Orientation.Vertical } || this is Android.Support.V7.Widget.RecyclerView
+            ? Children.Sum(c => c.Height) : Children.Select(c => c.Height).DefaultIfEmpty(0).Max();
         internal virtual LayoutParams GenerateLayoutParams(int width, int height) => new MarginLayoutParams(width, height);
 
         internal override View Find(int id)

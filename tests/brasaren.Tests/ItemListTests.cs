@@ -177,12 +177,12 @@ namespace brasaren.Tests
         public void J20_toolbar_action_cycles_grid_card_list_and_stores_the_mode()
         {
             OpenList(8);
-            foreach (var (mode, icon, imageDp) in new[] { (3, "cardflip", 200), (1, "griditem", 100), (2, "listitem", 0) })
+            foreach (var (mode, icon, imageDp) in new[] { (3, "cardflip", 200), (1, "griditem", 100), (2, "listitem", -1) })
             {
                 Device.Click("llaction");
                 Assert.Equal(mode, Prefs.GetInt("listviewmode", 0));
                 Assert.Contains("#imgicon [drawable " + icon + "]", Screen);
-                Assert.Equal((int)(imageDp * Device.Display.Density), Rc(Resource.Id.itemlistRC).GetChildAt(0).FindViewById<ImageView>(Resource.Id.imgitem).Height);
+                Assert.Equal(imageDp < 0 ? imageDp : (int)(imageDp * Device.Display.Density), Rc(Resource.Id.itemlistRC).GetChildAt(0).FindViewById<ImageView>(Resource.Id.imgitem).LayoutParameters.Height);
                 Assert.Equal(Server.Query(8).Count, Rows().Count);
             }
         }
