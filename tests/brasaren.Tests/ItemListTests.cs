@@ -62,6 +62,18 @@ namespace brasaren.Tests
         }
 
         [Fact]
+        public void J16_a_search_narrowed_to_one_item_still_shows_its_row()
+        {
+            OpenSearch();
+            Device.Type("txtsearch", "اپل");
+            Device.Wait(500);
+            Device.Type("txtsearch", "Flip5");
+            Device.Wait(500);
+            Assert.Equal(Titles(Server.Query(0, "Flip5", sort: "visit", sortdi: "desc")), Rows());
+            Assert.Single(Rows());
+        }
+
+        [Fact]
         public void J16_mic_answer_searches_clear_empties_and_back_finishes()
         {
             OpenSearch();

@@ -83,7 +83,6 @@ namespace brasaren
             {
                 if (!allowendofpage)
                 {
-                    return;
                 }
                 else
                 {
