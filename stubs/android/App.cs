@@ -45,7 +45,6 @@ namespace Android.App
         internal Activity Caller;
         internal int RequestCode = -1;
         internal Result ResultCode = Result.Canceled;
-        internal Intent ResultData;
         internal bool IsFinishing;
         internal readonly List<Dialog> Dialogs = new List<Dialog>();
 
@@ -75,7 +74,6 @@ namespace Android.App
         public override void StartActivity(Intent intent) => Device.StartActivity(this, intent, -1);
         public void StartActivityForResult(Intent intent, int requestCode) => Device.StartActivity(this, intent, requestCode);
         public void SetResult(Result resultCode) => ResultCode = resultCode;
-        public void SetResult(Result resultCode, Intent data) { ResultCode = resultCode; ResultData = data; }
         public void Finish() => Device.Finish(this);
         public void OverridePendingTransition(int enterAnim, int exitAnim) { }
     }
@@ -83,7 +81,6 @@ namespace Android.App
     public class Fragment : Java.Lang.Object
     {
         public Activity Activity { get; internal set; }
-        public View View { get; internal set; }
         public virtual void OnCreate(Bundle savedInstanceState) { }
         public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
         public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
@@ -118,7 +115,6 @@ namespace Android.App
                     var view = fragment.OnCreateView(_activity.LayoutInflater, container, null);
                     container.RemoveAllViews();
                     if (view != null) container.AddView(view);
-                    fragment.View = view;
                     fragment.OnViewCreated(view, null);
                 }
             }, null);

@@ -21,8 +21,7 @@ namespace Android.Content
 
     public class DialogClickEventArgs : EventArgs
     {
-        public DialogClickEventArgs(int which) { Which = which; }
-        public int Which { get; }
+        public DialogClickEventArgs(int which) { }
     }
 
     public abstract class Context : Java.Lang.Object
@@ -81,7 +80,6 @@ namespace Android.Content
         public string Type { get; private set; }
 
         public Intent SetType(string type) { Type = type; return this; }
-        public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
 
@@ -103,7 +101,6 @@ namespace Android.Content
         public string GetStringExtra(string name) => Extras.TryGetValue(name, out var v) ? v as string : null;
         public int GetIntExtra(string name, int defaultValue) => Extras.TryGetValue(name, out var v) && v is int i ? i : defaultValue;
         public long GetLongExtra(string name, long defaultValue) => Extras.TryGetValue(name, out var v) && v is long l ? l : defaultValue;
-        public bool GetBooleanExtra(string name, bool defaultValue) => Extras.TryGetValue(name, out var v) && v is bool b ? b : defaultValue;
         public IList<string> GetStringArrayListExtra(string name) => Extras.TryGetValue(name, out var v) ? v as IList<string> : null;
         internal object GetExtra(string name) => Extras.TryGetValue(name, out var v) ? v : null;
     }
@@ -112,7 +109,6 @@ namespace Android.Content
     {
         string GetString(string key, string defValue);
         int GetInt(string key, int defValue);
-        long GetLong(string key, long defValue);
         bool GetBoolean(string key, bool defValue);
         ISharedPreferencesEditor Edit();
     }
@@ -121,11 +117,9 @@ namespace Android.Content
     {
         ISharedPreferencesEditor PutString(string key, string value);
         ISharedPreferencesEditor PutInt(string key, int value);
-        ISharedPreferencesEditor PutLong(string key, long value);
         ISharedPreferencesEditor PutBoolean(string key, bool value);
         ISharedPreferencesEditor Remove(string key);
         bool Commit();
-        void Apply();
     }
 
     /// <summary>Preferences kept as one JSON file a name in the device's data folder.</summary>
@@ -146,13 +140,11 @@ namespace Android.Content
 
         public string GetString(string key, string defValue) => _values.TryGetValue(key, out var v) ? v as string : defValue;
         public int GetInt(string key, int defValue) => _values.TryGetValue(key, out var v) ? Convert.ToInt32(v) : defValue;
-        public long GetLong(string key, long defValue) => _values.TryGetValue(key, out var v) ? Convert.ToInt64(v) : defValue;
         public bool GetBoolean(string key, bool defValue) => _values.TryGetValue(key, out var v) ? Convert.ToBoolean(v) : defValue;
         public ISharedPreferencesEditor Edit() => this;
 
         public ISharedPreferencesEditor PutString(string key, string value) { _pending[key] = value; return this; }
         public ISharedPreferencesEditor PutInt(string key, int value) { _pending[key] = value; return this; }
-        public ISharedPreferencesEditor PutLong(string key, long value) { _pending[key] = value; return this; }
         public ISharedPreferencesEditor PutBoolean(string key, bool value) { _pending[key] = value; return this; }
         public ISharedPreferencesEditor Remove(string key) { _pending[key] = Removed; return this; }
 
@@ -169,8 +161,6 @@ namespace Android.Content
             File.WriteAllText(_file, JsonConvert.SerializeObject(stored, Formatting.Indented));
             return true;
         }
-
-        public void Apply() => Commit();
     }
 }
 

@@ -334,7 +334,7 @@ namespace StandIn
                 Stack.Remove(activity);
                 activity.Dialogs.Clear();
                 if (activity.Caller != null && activity.RequestCode >= 0 && Stack.Contains(activity.Caller))
-                    activity.Caller.PerformActivityResult(activity.RequestCode, activity.ResultCode, activity.ResultData);
+                    activity.Caller.PerformActivityResult(activity.RequestCode, activity.ResultCode, null);
                 if (wasTop && Top != null && Top == Stack.Last()) Top.PerformResume();
             }, null);
         }

@@ -48,10 +48,9 @@ namespace Android.Graphics
 
     public class Bitmap : Java.Lang.Object
     {
-        internal Bitmap(int width, int height, int bytes) { Width = width; Height = height; ByteCount = bytes; }
+        internal Bitmap(int width, int height) { Width = width; Height = height; }
         public int Width { get; }
         public int Height { get; }
-        public int ByteCount { get; }
     }
 
     /// <summary>Decodes the size of PNG, GIF and JPEG data; anything else is no image (null).</summary>
@@ -80,7 +79,7 @@ namespace Android.Graphics
             else return null;
             int sample = Math.Max(1, opts?.InSampleSize ?? 1);
             if (opts != null) { opts.OutWidth = w; opts.OutHeight = h; if (opts.InJustDecodeBounds) return null; }
-            return new Bitmap(w / sample, h / sample, d.Length);
+            return new Bitmap(w / sample, h / sample);
         }
     }
 }

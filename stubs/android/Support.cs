@@ -25,7 +25,6 @@ namespace Android.Support.V7.Widget
             protected ViewHolder(View itemView) { ItemView = itemView; }
             public View ItemView { get; }
             public int AdapterPosition { get; internal set; } = -1;
-            public int LayoutPosition => AdapterPosition;
             public int Position => AdapterPosition;
         }
 
@@ -110,17 +109,14 @@ namespace Android.Support.V7.Widget
         public const int Horizontal = 0;
         public const int Vertical = 1;
         public LinearLayoutManager(Context context) : this(context, Vertical, false) { }
-        public LinearLayoutManager(Context context, int orientation, bool reverseLayout) { Orientation = orientation; ReverseLayout = reverseLayout; }
-        public int Orientation { get; }
-        public bool ReverseLayout { get; }
+        public LinearLayoutManager(Context context, int orientation, bool reverseLayout) { }
         protected virtual bool IsLayoutRTL => false;
     }
 
     public class GridLayoutManager : LinearLayoutManager
     {
         public GridLayoutManager(Context context, int spanCount) : this(context, spanCount, Vertical, false) { }
-        public GridLayoutManager(Context context, int spanCount, int orientation, bool reverseLayout) : base(context, orientation, reverseLayout) { SpanCount = spanCount; }
-        public int SpanCount { get; }
+        public GridLayoutManager(Context context, int spanCount, int orientation, bool reverseLayout) : base(context, orientation, reverseLayout) { }
     }
 }
 
@@ -141,10 +137,8 @@ namespace Android.Support.V4.View
     {
         public class PageScrolledEventArgs : EventArgs
         {
-            public PageScrolledEventArgs(int position, float positionOffset, int positionOffsetPixels) { Position = position; PositionOffset = positionOffset; PositionOffsetPixels = positionOffsetPixels; }
+            public PageScrolledEventArgs(int position, float positionOffset, int positionOffsetPixels) { Position = position; }
             public int Position { get; }
-            public float PositionOffset { get; }
-            public int PositionOffsetPixels { get; }
         }
 
         public ViewPager(Context context) : base(context) { }

@@ -14,17 +14,12 @@ namespace Android.Text
 
     public class TextChangedEventArgs : EventArgs
     {
-        public TextChangedEventArgs(string text, int start, int before, int after) { Text = text; Start = start; BeforeCount = before; AfterCount = after; }
-        public string Text { get; }
-        public int Start { get; }
-        public int BeforeCount { get; }
-        public int AfterCount { get; }
+        public TextChangedEventArgs(string text, int start, int before, int after) { }
     }
 
     public class AfterTextChangedEventArgs : EventArgs
     {
-        public AfterTextChangedEventArgs(string editable) { Editable = editable; }
-        public string Editable { get; }
+        public AfterTextChangedEventArgs(string editable) { }
     }
 }
 
@@ -38,7 +33,6 @@ namespace Android.Widget
         {
             public EditorActionEventArgs(Android.Views.InputMethods.ImeAction actionId) { ActionId = actionId; }
             public Android.Views.InputMethods.ImeAction ActionId { get; }
-            public bool Handled { get; set; }
         }
 
         public TextView(Context context) : base(context) { }
@@ -223,7 +217,6 @@ namespace Android.Widget
         {
             public QueryTextChangeEventArgs(string newText) { NewText = newText; }
             public string NewText { get; }
-            public bool Handled { get; set; }
         }
 
         public SearchView(Context context) : base(context) { }

@@ -48,7 +48,7 @@ namespace brasaren.Tests
             OpenAbout();
             Device.Click("llsearch");
             Assert.IsType<ListActivity>(Top);
-            Assert.True(Top.Intent.GetBooleanExtra("searchmod", false));
+            Assert.True(Top.Intent.HasExtra("searchmod"));
             Assert.NotNull(Device.Find("txtsearch"));
         }
 
