@@ -52,7 +52,6 @@ namespace Android.Support.V7.Widget
         readonly List<(ViewHolder holder, int type)> _holders = new List<(ViewHolder, int)>();
 
         public Adapter GetAdapter() => _adapter;
-        internal LayoutManager GetLayout() => _layout;
 
         public void SetAdapter(Adapter adapter)
         {
