@@ -44,6 +44,24 @@ namespace brasaren.Tests
         }
 
         [Fact]
+        public void J14_opened_from_the_main_screen_the_father_bar_goes_back_up_to_that_category()
+        {
+            StartMain();
+            Device.Click(Title(1));
+            Assert.IsType<catactivity>(Top);
+            Assert.Equal(Children(1), Shown());
+            Assert.False(FatherBarShown);
+
+            Device.Click(Title(5));
+            Assert.Equal(Children(5), Shown());
+            Assert.Equal(Title(5), Text("txtfather"));
+
+            Device.Click("linearfather");
+            Assert.Equal(Children(1), Shown());
+            Assert.False(FatherBarShown);
+        }
+
+        [Fact]
         public void J14_offline_shows_ButRetry_which_toasts_until_online_then_lists()
         {
             StartMain();

@@ -175,7 +175,7 @@ namespace brasaren
                 }
                 _loadingpbcat.Visibility = ViewStates.Visible;
                 List<tblCategory> catsdownload;
-                if (_lsTblCategories != null && _lsTblCategories.Count > 0 && fatherid > 0 && fatherid != 38)
+                if (_lsTblCategories != null && _lsTblCategories.Count > 0 && fatherid > 0 && fatherid != 38 && _selecteCategories.Concat(_lsTblCategories).Where(s => s.ID == fatherid).Any())
                 {
 
                     if (!_selecteCategories.Where(s => s.ID == fatherid).Any())
