@@ -254,7 +254,6 @@ public class mainactivity : Activity
 
     private void _llmenuemallsshare_Click(object sender, EventArgs e)
     {
-        _drmenu.CloseDrawers();
         try
         {
             Globalfunction.openlinlk("http://norrario.example/app/?tag=inapp", "دانلود اپلیکشن dravonex", this);

@@ -130,7 +130,7 @@ namespace Android.App
         internal View ContentView;
         internal Dialog(Context context) { Owner = context; }
 
-        public bool IsShowing { get; private set; }
+        internal bool IsShowing { get; private set; }
 
         public void Show()
         {
@@ -138,7 +138,7 @@ namespace Android.App
             IsShowing = true;
             Device.ShowDialog(this);
         }
-        public void Dismiss() { IsShowing = false; Device.DismissDialog(this); }
+        internal void Dismiss() { IsShowing = false; Device.DismissDialog(this); }
         public void Cancel() => Dismiss();
     }
 

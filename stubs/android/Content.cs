@@ -50,7 +50,7 @@ namespace Android.Content
     public class ContextWrapper : Context
     {
         public ContextWrapper(Context baseContext) { BaseContext = baseContext; }
-        public Context BaseContext { get; private set; }
+        internal Context BaseContext { get; private set; }
         protected virtual void AttachBaseContext(Context newBase) => BaseContext = newBase;
     }
 
@@ -58,12 +58,12 @@ namespace Android.Content
     {
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionSend = "android.intent.action.SEND";
-        public const string ActionChooser = "android.intent.action.CHOOSER";
+        internal const string ActionChooser = "android.intent.action.CHOOSER";
         public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
         public const string ExtraText = "android.intent.extra.TEXT";
         public const string ExtraSubject = "android.intent.extra.SUBJECT";
-        public const string ExtraIntent = "android.intent.extra.INTENT";
+        internal const string ExtraIntent = "android.intent.extra.INTENT";
         public const string ExtraTitle = "android.intent.extra.TITLE";
 
         internal readonly Dictionary<string, object> Extras = new Dictionary<string, object>();
@@ -75,8 +75,8 @@ namespace Android.Content
 
         public string Action { get; set; }
         public Android.Net.Uri Data { get; set; }
-        public Type Component { get; set; }
-        public ActivityFlags Flags { get; private set; }
+        internal Type Component { get; set; }
+        internal ActivityFlags Flags { get; private set; }
         public string Type { get; private set; }
 
         public Intent SetType(string type) { Type = type; return this; }
@@ -95,7 +95,7 @@ namespace Android.Content
         public Intent PutExtra(string name, int value) { Extras[name] = value; return this; }
         public Intent PutExtra(string name, long value) { Extras[name] = value; return this; }
         public Intent PutExtra(string name, bool value) { Extras[name] = value; return this; }
-        public Intent PutStringArrayListExtra(string name, IList<string> value) { Extras[name] = value; return this; }
+        internal Intent PutStringArrayListExtra(string name, IList<string> value) { Extras[name] = value; return this; }
 
         public bool HasExtra(string name) => Extras.ContainsKey(name);
         public string GetStringExtra(string name) => Extras.TryGetValue(name, out var v) ? v as string : null;

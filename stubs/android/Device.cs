@@ -19,7 +19,7 @@ namespace StandIn
 {
     /// <summary>The UI thread's looper: runs posted work in order of its (virtual) due time, and is the
     /// SynchronizationContext, so each await of the app comes back to it.</summary>
-    public sealed class Looper : SynchronizationContext
+    internal sealed class Looper : SynchronizationContext
     {
         class Message { public long Due, Seq; public Action Run; public object Token; }
         readonly object _gate = new object();
@@ -172,7 +172,7 @@ namespace StandIn
     /// <summary>The device: one app, its activity stack, the outside apps and the screen.</summary>
     public static class Device
     {
-        public const string CustomTabsSession = "android.support.customtabs.extra.SESSION";
+        internal const string CustomTabsSession = "android.support.customtabs.extra.SESSION";
 
         static Dictionary<string, Dictionary<string, int>> _ids;
         static readonly List<Activity> Stack = new List<Activity>();
@@ -180,14 +180,14 @@ namespace StandIn
         static int _speechRequest;
         static int _printedToasts, _printedOutside, _printedRecords;
 
-        public static Looper Looper { get; private set; } = new Looper();
-        public static Assembly App { get; private set; }
+        internal static Looper Looper { get; private set; } = new Looper();
+        internal static Assembly App { get; private set; }
         public static AppManifest Manifest { get; private set; }
         public static Context AppContext { get; } = new ApplicationContext();
-        public static string DataDir { get; private set; }
+        internal static string DataDir { get; private set; }
         public static string AndroidId { get; private set; }
-        public static string Manufacturer => "Samsung";
-        public static string Model => "Galaxy A50";
+        internal static string Manufacturer => "Samsung";
+        internal static string Model => "Galaxy A50";
         public static Android.Util.DisplayMetrics Display { get; } = new Android.Util.DisplayMetrics();
         static bool _online = true;
         static readonly System.Net.IWebProxy SystemProxy = System.Net.WebRequest.DefaultWebProxy;

@@ -91,7 +91,7 @@ namespace Android.Net
         readonly string _uri;
         Uri(string uri) { _uri = uri; }
         public static Uri Parse(string uriString) => new Uri(uriString);
-        public string Scheme => _uri.Contains(':') ? _uri.Substring(0, _uri.IndexOf(':')) : null;
+        internal string Scheme => _uri.Contains(':') ? _uri.Substring(0, _uri.IndexOf(':')) : null;
         public string Path
         {
             get

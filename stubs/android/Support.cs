@@ -24,8 +24,7 @@ namespace Android.Support.V7.Widget
         {
             protected ViewHolder(View itemView) { ItemView = itemView; }
             public View ItemView { get; }
-            public int AdapterPosition { get; internal set; } = -1;
-            public int Position => AdapterPosition;
+            public int Position { get; internal set; } = -1;
         }
 
         public abstract class Adapter : Java.Lang.Object
@@ -34,7 +33,6 @@ namespace Android.Support.V7.Widget
             public abstract int ItemCount { get; }
             public abstract ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType);
             public abstract void OnBindViewHolder(ViewHolder holder, int position);
-            public virtual int GetItemViewType(int position) => 0;
             public void NotifyDataSetChanged() { foreach (var r in Attached.ToList()) r.RequestLayout(); }
             public void NotifyItemInserted(int position) => NotifyDataSetChanged();
         }
@@ -49,9 +47,7 @@ namespace Android.Support.V7.Widget
         Adapter _adapter;
         LayoutManager _layout;
         bool _layoutPending;
-        readonly List<(ViewHolder holder, int type)> _holders = new List<(ViewHolder, int)>();
-
-        public Adapter GetAdapter() => _adapter;
+        readonly List<ViewHolder> _holders = new List<ViewHolder>();
 
         public void SetAdapter(Adapter adapter)
         {
@@ -87,14 +83,9 @@ namespace Android.Support.V7.Widget
             var adapter = _adapter;
             for (int position = 0; position < adapter.ItemCount; position++)
             {
-                int type = adapter.GetItemViewType(position);
-                if (position >= _holders.Count || _holders[position].type != type)   // else the holder is rebound, as recycled
-                {
-                    var created = (adapter.OnCreateViewHolder(this, type), type);
-                    if (position < _holders.Count) _holders[position] = created; else _holders.Add(created);
-                }
-                var holder = _holders[position].holder;
-                holder.AdapterPosition = position;
+                if (position >= _holders.Count) _holders.Add(adapter.OnCreateViewHolder(this, 0));   // else the holder is rebound, as recycled
+                var holder = _holders[position];
+                holder.Position = position;
                 adapter.OnBindViewHolder(holder, position);
                 if (adapter != _adapter) return;
                 if (holder.ItemView.ParentGroup == null) AddView(holder.ItemView);
@@ -106,7 +97,7 @@ namespace Android.Support.V7.Widget
     public class LinearLayoutManager : RecyclerView.LayoutManager
     {
         public const int Horizontal = 0;
-        public const int Vertical = 1;
+        internal const int Vertical = 1;
         public LinearLayoutManager(Context context) : this(context, Vertical, false) { }
         public LinearLayoutManager(Context context, int orientation, bool reverseLayout) { }
         protected virtual bool IsLayoutRTL => false;

@@ -221,7 +221,7 @@ namespace Android.Widget
         public SearchView(Context context) : base(context) { }
         public string Query { get; private set; } = "";
         public event EventHandler<QueryTextChangeEventArgs> QueryTextChange;
-        public void SetQuery(string query, bool submit)
+        internal void SetQuery(string query, bool submit)
         {
             Query = query ?? "";
             QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs(Query));
@@ -262,7 +262,7 @@ namespace Android.Widget
 
 namespace Android.Webkit
 {
-    public enum ClientError { Unknown = -1, Connect = -6 }
+    public enum ClientError { Connect = -6 }
 
     public class WebSettings : Java.Lang.Object
     {

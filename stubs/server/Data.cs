@@ -19,7 +19,6 @@ public class NorrarioData
     public List<User> users = new();
     // state made by requests
     public Dictionary<string, string> pendingcodes = new();   // emailmobile -> confirm code
-    public string? lastcode;                                   // the last confirm code sent
     public List<Seen> seen = new();                            // item views, oldest first
     public List<Device> devices = new();
     public List<Report> reports = new();
@@ -67,10 +66,10 @@ public class Item
     public List<NiazSite> niaz = new();
 
     // shops that count for the price: price > 0 and not locked
-    public IEnumerable<Offer> Priced() => offers.Where(o => o.price > 0 && !o.islock);
+    internal IEnumerable<Offer> Priced() => offers.Where(o => o.price > 0 && !o.islock);
     public long MinPrice() => Priced().Select(o => o.price).DefaultIfEmpty(0).Min();
     public long MaxPrice() => Priced().Select(o => o.price).DefaultIfEmpty(0).Max();
-    public int OfferCount() => Priced().Count();
+    internal int OfferCount() => Priced().Count();
     public double Discount() { long m = MinPrice(); return pprice > m && m > 0 ? (double)(pprice - m) / pprice : 0; }
 }
 

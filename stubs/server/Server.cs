@@ -15,7 +15,6 @@ namespace NorrarioServer;
 public class Server : IDisposable
 {
     public NorrarioData Data { get; }
-    public string? BaseUrl { get; private set; }
     HttpListener? listener;
 
     static readonly byte[] Png = Convert.FromBase64String(   // blank 1x1 PNG
@@ -39,9 +38,8 @@ public class Server : IDisposable
             try { l.Start(); }
             catch (HttpListenerException) when (port == 0 && tries < 10) { l.Close(); continue; }
             listener = l;
-            BaseUrl = $"http://127.0.0.1:{p}/";
             Task.Run(() => Loop(l));
-            return BaseUrl;
+            return $"http://127.0.0.1:{p}/";
         }
     }
 
@@ -104,7 +102,7 @@ public class Server : IDisposable
     // ---- helpers shared with the app: Globalfunction.GenerateHash / Base64EncodeURL ----
     public static string Hash(string s) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(s))).ToLowerInvariant();
     public static string Base64Url(string s) => Convert.ToBase64String(Encoding.UTF8.GetBytes(s)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
-    public static string FromBase64Url(string s)
+    static string FromBase64Url(string s)
     {
         s = s.Replace('-', '+').Replace('_', '/');
         try { return Encoding.UTF8.GetString(Convert.FromBase64String(s + new string('=', (4 - s.Length % 4) % 4))); }
@@ -357,7 +355,7 @@ public class Server : IDisposable
                 if (act == "sendconfirmcode")
                 {
                     string code = Random.Shared.Next(10000, 100000).ToString();
-                    Data.pendingcodes[em] = Data.lastcode = code;
+                    Data.pendingcodes[em] = code;
                     Console.WriteLine($"confirm code for {em}: {code}");   // stands in for the SMS / mail
                     return "ok";
                 }

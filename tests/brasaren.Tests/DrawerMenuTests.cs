@@ -40,7 +40,9 @@ namespace brasaren.Tests
             Assert.IsType<about>(Top);
             Device.Back();
             Menu("llmenuitemshoprequest");
-            Menu("llmenuemallsshare");
+            Device.Click("llmenu");
+            Device.Click("llmenuemallsshare");
+            Assert.True(Open(Top));
             Assert.Equal(new[] { "browser: " + Url + "ShopRequest", "browser: http://norrario.example/app/?tag=inapp" }, Device.Outside);
         }
 

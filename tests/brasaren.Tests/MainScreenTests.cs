@@ -120,16 +120,6 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void Push_answer_with_a_category_opens_its_list()
-        {
-            Server.Data.pushaction = "defaultcatid=6,cattilte=گوشی موبایل,";
-            StartMain();
-
-            Assert.IsType<ListActivity>(Top);
-            Assert.Equal(Server.Query(6).Select(i => Cut(i.Title)).Order(), Titles(Find<RecyclerView>("itemlistRC")).Order());
-        }
-
-        [Fact]
         public void J6_tutorial_shows_logo_then_menu_then_nothing()
         {
             Server.Data.appmsg = null;

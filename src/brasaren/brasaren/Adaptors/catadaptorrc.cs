@@ -53,7 +53,9 @@ namespace brasaren
                     return; 
                 }
             }
-            else if (_context is catactivity cat) { cat.catclick(_lsTblCategories[position]); }
+            else if (_context is catactivity cat) {
+                cat.catclick(_lsTblCategories[position]);
+            }
             else {
                 Intent trt = new Intent(_context, typeof(ListActivity));
                 trt.PutExtra("catid", _lsTblCategories[position].ID);
