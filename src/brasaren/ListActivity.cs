@@ -150,8 +150,8 @@ namespace brasaren
             if (uri != null)
             {
                 var cattitle = uri.GetQueryParameter("id");
-                _catid = System.Convert.ToInt64(cattitle);
-                LoadList(0, _searchstr, _sort, _sortdirection, _catid, _filterstr, _brandid, _onlyhasprice, true, _minprice, _maxprice, _selecrstr);
+                var catid = System.Convert.ToInt64(cattitle);
+                LoadList(0, _searchstr, _sort, _sortdirection, catid, _filterstr, _brandid, _onlyhasprice, true, _minprice, _maxprice, _selecrstr);
             } 
             if (Intent.HasExtra("catid"))
             {
@@ -333,7 +333,7 @@ namespace brasaren
            ISharedPreferences pref = GetSharedPreferences("Norrario", FileCreationMode.Private);
             pref.Edit().PutInt("listviewmode", _listmod).Commit();
             _toolbarfragment.changeicon(updatelisticon(_listmod));
-            LoadList(0, _searchstr, _sort, _sortdirection, _catid, _filterstr, _brandid, _onlyhasprice, true, _minprice, _maxprice,_searchstr);
+            LoadList(0, _searchstr, _sort, _sortdirection, _catid, _filterstr, _brandid, _onlyhasprice, true, _minprice, _maxprice,_selecrstr);
         }
         private void  hidetoolbar()
         {
@@ -401,7 +401,7 @@ namespace brasaren
                     return;
                 }
                 Intent voiceIntent = new Intent(RecognizerIntent.ActionRecognizeSpeech);
-                voiceIntent.PutExtra(RecognizerIntent.ExtraCallingPackage, "free_form");
+                voiceIntent.PutExtra(RecognizerIntent.ExtraLanguageModel, RecognizerIntent.LanguageModelFreeForm);
                 voiceIntent.PutExtra(RecognizerIntent.ExtraPrompt, "دنبال چی هستین؟");
                 voiceIntent.PutExtra(RecognizerIntent.ExtraSpeechInputCompleteSilenceLengthMillis, 1500);
                 voiceIntent.PutExtra(RecognizerIntent.ExtraSpeechInputPossiblyCompleteSilenceLengthMillis, 1500);
@@ -560,6 +560,7 @@ namespace brasaren
             
             if (newsearch.Length == 0 )
             {
+                _timerhandeler?.RemoveCallbacksAndMessages(null);
                 _itemlistRC.Visibility = ViewStates.Gone;
                 _llcatlist.Visibility = ViewStates.Gone;
                 _imgclearsearch.Visibility = ViewStates.Gone;
@@ -703,10 +704,10 @@ namespace brasaren
                 {
                     CheckBox _chkpar = new CheckBox(this);
                     _chkpar.Text = par.title;
-                    _chkpar.Id = System.Convert.ToInt16(par.ID);
+                    _chkpar.Id = System.Convert.ToInt32(par.ID);
                     _chkpar.Gravity = GravityFlags.Right;
 
-                    if (_SelectedFilters.Contains(System.Convert.ToInt16(_chkpar.Id)))
+                    if (_SelectedFilters.Contains(_chkpar.Id))
                     {
                         _chkpar.Checked = true;
                     }
@@ -770,7 +771,7 @@ namespace brasaren
             }
             catch
             {
-
+                et.Tag = 0;
             }
         }
         private void update_price_str()
@@ -876,7 +877,7 @@ namespace brasaren
 
                 RadioButton rbtn = new RadioButton(this);
                 rbtn.Text = item.titlefa;
-                rbtn.Id = System.Convert.ToInt16(item.ID);
+                rbtn.Id = System.Convert.ToInt32(item.ID);
                 if (item.ID == _brandid)
                 {
                     rbtn.Checked = true;
@@ -887,7 +888,7 @@ namespace brasaren
         void brand_set()
         {
             int newbrandid = _brandradiogroup.CheckedRadioButtonId;
-            if (newbrandid == 0)
+            if (newbrandid <= 0)
             {
                 return;
             }
@@ -1022,7 +1023,7 @@ namespace brasaren
                 _llcatlist.Visibility = ViewStates.Visible;
             }catch 
             {
-                _llcatlist.Visibility = ViewStates.Visible;
+                _llcatlist.Visibility = ViewStates.Gone;
             }
 
         }
@@ -1043,6 +1044,7 @@ namespace brasaren
             if (_currentpage!=pagenum || forcetoload)
             {
                 change = true;
+                cleanlist = pagenum == 0;
             }
             if (_searchstr!= searchstr || forcetoload)
             {
@@ -1159,7 +1161,7 @@ namespace brasaren
                     }
                     else
                     {
-                        _listAdapterRC.NotifyItemInserted(_lstItems.Count - lstItemsnew.Count);
+                        _listAdapterRC.NotifyItemRangeInserted(_lstItems.Count - lstItemsnew.Count, lstItemsnew.Count);
                     }
                     if (cleanlist)
                     {

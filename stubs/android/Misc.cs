@@ -167,13 +167,14 @@ namespace Android.Speech
     public static class RecognizerIntent
     {
         public const string ActionRecognizeSpeech = "android.speech.action.RECOGNIZE_SPEECH";
-        public const string ExtraCallingPackage = "calling_package";
         public const string ExtraPrompt = "android.speech.extra.PROMPT";
         public const string ExtraSpeechInputCompleteSilenceLengthMillis = "android.speech.extras.SPEECH_INPUT_COMPLETE_SILENCE_LENGTH_MILLIS";
         public const string ExtraSpeechInputPossiblyCompleteSilenceLengthMillis = "android.speech.extras.SPEECH_INPUT_POSSIBLY_COMPLETE_SILENCE_LENGTH_MILLIS";
         public const string ExtraSpeechInputMinimumLengthMillis = "android.speech.extras.SPEECH_INPUT_MINIMUM_LENGTH_MILLIS";
         public const string ExtraMaxResults = "android.speech.extra.MAX_RESULTS";
         public const string ExtraLanguage = "android.speech.extra.LANGUAGE";
+        public const string ExtraLanguageModel = "android.speech.extra.LANGUAGE_MODEL";
+        public const string LanguageModelFreeForm = "free_form";
         public const string ExtraResults = "android.speech.extra.RESULTS";
     }
 }

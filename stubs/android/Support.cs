@@ -35,6 +35,7 @@ namespace Android.Support.V7.Widget
             public abstract void OnBindViewHolder(ViewHolder holder, int position);
             public void NotifyDataSetChanged() { foreach (var r in Attached.ToList()) r.RequestLayout(); }
             public void NotifyItemInserted(int position) => NotifyDataSetChanged();
+            public void NotifyItemRangeInserted(int positionStart, int itemCount) => NotifyDataSetChanged();
         }
 
         public abstract class LayoutManager : Java.Lang.Object

@@ -32,12 +32,15 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J15_deep_link_stops_at_the_empty_page_and_an_empty_category_shows_txtnoitem()
+        public void J15_deep_link_shows_sub_categories_stops_at_the_empty_page_and_an_empty_category_shows_txtnoitem()
         {
             OpenList(6);
             Assert.IsType<ListActivity>(Top);
             Assert.Equal(Titles(Server.Query(6, sort: "visit", sortdi: "desc")), Rows());   // 10 + 2, then an empty page
             Assert.False(Top.FindViewById<TextView>(Resource.Id.txtnoitem).IsShown);
+
+            Device.Open("emallsappcats://cats?id=5");
+            Assert.Equal(Cats(c => c.fatherid == 5), Rows(Resource.Id.catlist, Resource.Id.txttitle));
 
             Device.Open("emallsappcats://cats?id=404");
             Assert.Equal("کالایی یافت نشد", Text("txtnoitem"));
@@ -127,6 +130,8 @@ namespace brasaren.Tests
         [Fact]
         public void J18_brand_dialog_filters_names_ok_keeps_one_brand_cancel_clears_it()
         {
+            Server.Data.brands.Find(b => b.ID == 5)!.ID = 40000;   // a brand id above 16 bits
+            Server.Data.items.ForEach(i => i.brandid = i.brandid == 5 ? 40000 : i.brandid);
             OpenList(6);
             Device.Click("llbrand");
             var brands = Server.Data.brands.Where(b => Server.Query(6).Any(i => i.brandid == b.ID)).ToList();
@@ -134,6 +139,11 @@ namespace brasaren.Tests
             Device.Type("searchViewBrand", "سام");
             Assert.Equal(new[] { "سامسونگ" }, Texts("brandradiogroup"));
             Device.Check("سامسونگ");
+            Device.PressDialog("positive");
+            Assert.Equal(Titles(Server.Query(6, brandid: 1, sort: "visit", sortdi: "desc")), Rows());
+
+            Device.Click("llbrand");
+            Device.Type("searchViewBrand", "نوکیا");   // the chosen brand is filtered out: ok without a choice keeps it
             Device.PressDialog("positive");
             Assert.Equal(Titles(Server.Query(6, brandid: 1, sort: "visit", sortdi: "desc")), Rows());
 
@@ -146,6 +156,8 @@ namespace brasaren.Tests
         [Fact]
         public void J19_filter_dialog_attributes_only_priced_and_price_range_filter_the_list()
         {
+            Server.Data.filteratts[0].Filteritems[2].ID = 40000;   // "256 گیگابایت", an id above 16 bits
+            Server.Data.items.ForEach(i => i.filters = i.filters.Select(f => f == 3 ? 40000 : f).ToList());
             OpenList(6);
             Device.Click("llfiltr");
             var atts = Server.Data.filteratts.Where(a => Server.Tree(a.catid).Contains(6));
@@ -153,7 +165,7 @@ namespace brasaren.Tests
             Device.Check("256 گیگابایت");
             Device.Check("chkonlyhasprice");
             Device.PressDialog("positive");
-            Assert.Equal(Titles(Server.Query(6, filter: ",3,", hasprice: true, sort: "visit", sortdi: "desc")), Rows());
+            Assert.Equal(Titles(Server.Query(6, filter: ",40000,", hasprice: true, sort: "visit", sortdi: "desc")), Rows());
 
             Device.Click("llfiltr");
             Assert.True(Find<CheckBox>("256 گیگابایت").Checked && Find<CheckBox>("chkonlyhasprice").Checked);
@@ -161,7 +173,7 @@ namespace brasaren.Tests
             Device.Type("txtpriceto", "60000000");
             Assert.Equal("از قیمت ۱۰,۰۰۰,۰۰۰ تا قیمت ۶۰,۰۰۰,۰۰۰ تومان", Text("txtpricerange"));
             Device.PressDialog("positive");
-            Assert.Equal(Titles(Server.Query(6, filter: ",3,", hasprice: true, minprice: 100000000, maxprice: 600000000, sort: "visit", sortdi: "desc")), Rows());
+            Assert.Equal(Titles(Server.Query(6, filter: ",40000,", hasprice: true, minprice: 100000000, maxprice: 600000000, sort: "visit", sortdi: "desc")), Rows());
         }
 
         [Fact]
@@ -183,6 +195,8 @@ namespace brasaren.Tests
             Assert.Equal("۵۰,۰۰۰", Text("txtpriceto"));
             Device.Type("txtpriceto", "0");
             Assert.Equal("بیشتر از قیمت ۱,۲۵۰,۰۰۰ تومان", Text("txtpricerange"));
+            Device.Type("txtpricefrom", "");
+            Assert.Equal("تمام بازه های قیمتی", Text("txtpricerange"));
         }
 
         [Fact]

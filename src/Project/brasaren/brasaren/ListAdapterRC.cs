@@ -138,6 +138,8 @@ namespace brasaren
                 {
                     itemHolder.lblprice.Text = string.Format("{0} تومان", Globalfunction.PersianDigit((_lsTblItems[position].minprice / 10).ToString("#,##0")));
                     itemHolder.lblprice.SetTextColor(Android.Graphics.Color.ParseColor("#818387"));
+                    itemHolder.lbloldprice.Visibility = Android.Views.ViewStates.Invisible;
+                    itemHolder.cvcvoffpercent.Visibility = Android.Views.ViewStates.Invisible;
 
                 }
                 else
