@@ -128,6 +128,7 @@ namespace brasaren
         public static async void loadlistimage(ImageView imgitem, string url, Context context, int placeholder = Resource.Drawable.noimage, int error = Resource.Drawable.noimage)
         {
             imgitem.SetImageResource(placeholder);
+            imgitem.Tag = url;
             if (string.IsNullOrEmpty(url))
             {
                 imgitem.SetImageResource(error);
@@ -136,6 +137,7 @@ namespace brasaren
             if (!url.StartsWith("http"))
             {
                 url = globalvar.mainsiteaddress + url.TrimStart('/');
+                imgitem.Tag = url;
             }
             try
             {
@@ -143,6 +145,10 @@ namespace brasaren
                 if (bitmap == null)
                 {
                     bitmap = await DownloadData.GetImageBitmapFromUrl(url);
+                    if ((string)imgitem.Tag != url)
+                    {
+                        return;
+                    }
                 }
                 if (bitmap != null)
                     imgitem.SetImageBitmap(bitmap);
@@ -151,7 +157,8 @@ namespace brasaren
             }
             catch
             {
-                imgitem.SetImageResource(error);
+                if ((string)imgitem.Tag == url)
+                    imgitem.SetImageResource(error);
             }
         }
 

@@ -43,7 +43,7 @@ namespace brasaren
 
         public static long runtime(Context activity)
         {
-            return Android.Provider.Settings.Secure.GetLong(activity.ContentResolver, Android.Provider.Settings.Secure.AndroidId);
+            return Convert.ToInt64(getandroidid(activity), 16);
         }
 
      
@@ -66,7 +66,7 @@ namespace brasaren
             var prefEditor = prefs.Edit();
             prefEditor.PutString("currentuser", JsonConvert.SerializeObject(inuser));
             prefEditor.Commit();
-            
+            _currentuser = inuser;
         }
 
 

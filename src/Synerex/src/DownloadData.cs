@@ -66,7 +66,7 @@ namespace brasaren
                 tblweb.starttime = DateTime.Now;
                 tblweb.endtime = DateTime.Now.AddYears(1);
                 tblweb.settodefault = false;
-                tblweb.mainaddress = "http://pricehub-mirror.example/";
+                tblweb.mainaddress = "https://pricehub-mirror.example/";
                 tbladdress.Add(tblweb);
 
                 tblweb = new tblwebsiteaddress();
@@ -80,7 +80,7 @@ namespace brasaren
                 tblweb.starttime = DateTime.Now;
                 tblweb.endtime = DateTime.Now.AddYears(1);
                 tblweb.settodefault = false;
-                tblweb.mainaddress = "http://pricehub-alt.example/";
+                tblweb.mainaddress = "https://pricehub-alt.example/";
                 tbladdress.Add(tblweb);
             }
 
@@ -110,8 +110,8 @@ namespace brasaren
                             }
                             else if (responseBody != null && responseBody != "")
                             {
-                                tbladdress = Newtonsoft.Json.JsonConvert.DeserializeObject<List<tblwebsiteaddress>>(responseBody);
-                                foreach(tblwebsiteaddress tblwebs in tbladdress)
+                                List<tblwebsiteaddress> tblnewaddress = Newtonsoft.Json.JsonConvert.DeserializeObject<List<tblwebsiteaddress>>(responseBody);
+                                foreach(tblwebsiteaddress tblwebs in tblnewaddress)
                                 {
                                     if(tblwebs.mainaddress != null && tblwebs.mainaddress.Length > 5 && tblwebs.settodefault)
                                     {
@@ -281,12 +281,14 @@ namespace brasaren
             string id = globalvar.getandroidid(context);
             tbluser currentuser = globalvar.currentuser(context);
             long uid = 0;
+            string pass = "";
             if (currentuser != null)
             {
                 uid = currentuser.id;
+                pass = currentuser.pass;
             }
             myParams.Add("uid", uid.ToString());
-            myParams.Add("pass", currentuser.pass);
+            myParams.Add("pass", pass);
             myParams.Add("did", id);
             myParams.Add("appv", globalvar.appv.ToString());
             myParams.Add("lottryid",lottryid.ToString());
@@ -1453,7 +1455,7 @@ namespace brasaren
             byte[] img = new byte[] { };
             if (File.Exists(savepath))
             {
-                TimeSpan tmspn = File.GetCreationTime(savepath) - DateTime.Now;
+                TimeSpan tmspn = DateTime.Now - File.GetLastWriteTime(savepath);
                 if (tmspn.TotalDays <= 7)
                 {
                     img = File.ReadAllBytes(savepath);
@@ -1559,7 +1561,7 @@ namespace brasaren
             }
             if (File.Exists(savepath))
             {
-                TimeSpan tmspn = File.GetCreationTime(savepath) - DateTime.Now;
+                TimeSpan tmspn = DateTime.Now - File.GetLastWriteTime(savepath);
                 if(tmspn.TotalDays <= 7)
                 {
                     img = File.ReadAllBytes(savepath);
@@ -1618,7 +1620,7 @@ namespace brasaren
             }
             if (File.Exists(savepath))
             {
-                TimeSpan tmspn = File.GetCreationTime(savepath) - DateTime.Now;
+                TimeSpan tmspn = DateTime.Now - File.GetLastWriteTime(savepath);
                 if (tmspn.TotalDays <= 2)
                 {
                     img = File.ReadAllBytes(savepath);
