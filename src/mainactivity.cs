@@ -62,8 +62,9 @@ public class mainactivity : Activity
             base.OnResume();
             return;
         }
-        if (globalvar.startfrommain && _runtime > 10 && _runtime % 10 == 0)
+        if (globalvar.startfrommain && _runtime > 10 && _runtime % 10 == 0 && !_rateasked)
         {
+            _rateasked = true;
             AlertDialog.Builder alert = new AlertDialog.Builder(this);
             alert.SetTitle("ثبت نظر");
             alert.SetMessage("لطفا با ثبت نظرتون درباره dravonex به ما انرژی بدین");
@@ -76,8 +77,7 @@ public class mainactivity : Activity
             });
             alert.SetNegativeButton("فعلا نه", (c, e) =>
             {
-                base.OnResume();
-                });
+            });
             alert.SetNeutralButton("دیگه نپرس", (c, e) =>
             {
                 shared.Edit().PutBoolean("rated", true).Commit();
@@ -166,7 +166,7 @@ public class mainactivity : Activity
             catch (Exception ex)
             {
                 DownloadData.submitgoogleanalythicerror("error on load mainpage top item : " + ex.Message,false,this);
-                System.Threading.Thread.Sleep(10000);
+                await System.Threading.Tasks.Task.Delay(10000);
  
             }
 
@@ -363,6 +363,7 @@ public class mainactivity : Activity
     }
     private async void lottrysubmit()
     {
+        Android.App.ProgressDialog pgd = null;
         try
         {
             DownloadData.submitgoogleanalythicevent("lottory", "submit start", this);
@@ -378,7 +379,7 @@ public class mainactivity : Activity
                 return;
             }
 
-            Android.App.ProgressDialog pgd = Android.App.ProgressDialog.Show(this, "", "لطفا کمی صبر کنید");
+            pgd = Android.App.ProgressDialog.Show(this, "", "لطفا کمی صبر کنید");
             pgd.Show();
             var s = await DownloadData.submitlottry(this, _tbllottry.id);
             pgd.Cancel();
@@ -405,6 +406,7 @@ public class mainactivity : Activity
         }
         catch (Exception ex)
         {
+            if (pgd != null) pgd.Cancel();
             DownloadData.submitgoogleanalythicerror("Exception in submit lottry " + ex.Message, false, this);
         }
     }
@@ -707,7 +709,10 @@ public class mainactivity : Activity
     {
 
         if (_drmenu == null)
+        {
+            base.OnBackPressed();
             return;
+        }
         if (_drmenu.IsDrawerOpen((int)GravityFlags.Right))
         {
             _drmenu.CloseDrawers();
@@ -730,6 +735,7 @@ public class mainactivity : Activity
     string _PACKAGE_NAME;
     string _version;
     int _runtime;
+    bool _rateasked;
     protected override void OnSaveInstanceState(Bundle outState)
     {
     }
@@ -756,7 +762,7 @@ public class mainactivity : Activity
             return;
         }
 
-        loadactivity();
+        submitrunapp();
     }
 
 

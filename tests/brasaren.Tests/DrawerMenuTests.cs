@@ -109,6 +109,18 @@ namespace brasaren.Tests
         }
 
         [Fact]
+        public void Lottery_join_that_fails_closes_the_wait_dialog()
+        {
+            LogIn();
+            StartMain();
+            Menu("llmenuitemghore");
+            Device.Online = false;
+            Device.PressDialog("positive");
+
+            Assert.DoesNotContain("== dialog", Screen);
+        }
+
+        [Fact]
         public void Lottery_join_logged_out_asks_login_and_no_active_lottery_hides_item()
         {
             StartMain();
