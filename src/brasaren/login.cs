@@ -74,9 +74,15 @@ DataPaths = new[] { "/googleauth" })]
             if (uri != null)
             {
                 string _user = uri.GetQueryParameter("user");
+                if (_user == null)
+                    return;
                 tbluser user= JsonConvert.DeserializeObject<tbluser>(_user);
                 Intent.SetFlags(ActivityFlags.ClearTop);
-                checkforlogin(user.email,user.pass);
+                AlertDialog.Builder alert = new AlertDialog.Builder(this);
+                alert.SetTitle("آیا تمایل دارید با حساب کاربری " + user.email + " وارد شوید؟");
+                alert.SetPositiveButton("ورود", (c, e) => checkforlogin(user.email, user.pass));
+                alert.SetNegativeButton("انصراف", (c, e) => { });
+                alert.Show();
             }
         }
 
@@ -197,11 +203,13 @@ DataPaths = new[] { "/googleauth" })]
             catch (Exception)
             {
                 DownloadData.submitgoogleanalythicerror("error on login",true,this);
+                _progress.Cancel();
                 if (!isonline())
                 {
-                    _progress.Cancel();
                     Toast.MakeText(this, "شما به اینترنت متصل نیستید !!", ToastLength.Short).Show();
                 }
+                else
+                    Toast.MakeText(this, "خطا در دریافت اطلاعات لطفا دوباره تلاش کنید", ToastLength.Short).Show();
 
             }
         }

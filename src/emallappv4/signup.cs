@@ -71,7 +71,7 @@ namespace brasaren
             currentstep = 2;
             ismobile = false;
             _txtemailmobile.Hint = "آدرس ایمیل";
-            _txtemailmobile.InputType = InputTypes.TextVariationEmailAddress;
+            _txtemailmobile.InputType = InputTypes.ClassText | InputTypes.TextVariationEmailAddress;
             activestep();
         }
 
@@ -189,8 +189,8 @@ namespace brasaren
         {
             if (e.IsChecked)
             {
-                _txtpass.InputType = Android.Text.InputTypes.TextVariationVisiblePassword;
-                _txtpass2.InputType = Android.Text.InputTypes.TextVariationVisiblePassword;
+                _txtpass.InputType = Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextVariationVisiblePassword;
+                _txtpass2.InputType = Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextVariationVisiblePassword;
             }
             else
             {
@@ -243,9 +243,14 @@ namespace brasaren
                 var xuser = await DownloadData.loginuser(this, emailmobile, Globalfunction.GenerateHash(_txtpass.Text));
                 _progress.Cancel();
 
-                if (xuser.id > 0)
+                if (xuser != null && xuser.id > 0)
                 {
                     globalvar.saveuser(xuser, this);
+                    Finish();
+                }
+                else
+                {
+                    Toast.MakeText(this, "ثبت نام شما با موفقیت انجام شد", ToastLength.Long).Show();
                     Finish();
                 }
             }

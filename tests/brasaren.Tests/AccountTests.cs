@@ -86,10 +86,24 @@ namespace brasaren.Tests
             Assert.EndsWith("/googleauth.aspx?fromapp=1", link);
 
             Device.Open("ir.norrario.app:/googleauth?user=" + Uri.EscapeDataString(JsonConvert.SerializeObject(new { u.email, pass = Plain })));
+            Assert.Null(Saved);
+            Assert.Contains(u.email, Screen);
+            Device.PressDialog("positive");
 
             Assert.Equal(u.fullname, Saved.fullname);
             Assert.Equal(Hash(Hash(Plain)), Saved.pass);
             Assert.Single(Device.Activities, a => a is login);
+        }
+
+        [Fact]
+        public void J29_login_failing_while_online_closes_the_wait_dialog_with_a_toast()
+        {
+            var u = AddUser();
+            OpenLogin();
+            Server.Stop();
+            LogInWith(u.mobile, Plain);
+            Assert.DoesNotContain("لطفا کمی صبر کنید", Screen);
+            Assert.Equal("خطا در دریافت اطلاعات لطفا دوباره تلاش کنید", Assert.Single(Device.Toasts));
         }
 
         [Fact]
