@@ -59,6 +59,8 @@ namespace brasaren
             view.txtprice.Text = _lsTblshopproducts[position].price <= 0 ? "" : string.Format("{0} تومان", Globalfunction.PersianDigit(((long)(_lsTblshopproducts[position].price / 10)).ToString("#,##0")));
             if (_lsTblshopproducts[position].itemtitle != null)
                 view.txtitemtitle.Text = Globalfunction.Summary(_lsTblshopproducts[position].itemtitle, 45, true) ;
+            else
+                view.txtitemtitle.Text = "";
             view.txtgaranty.Text =  Globalfunction.Summary(_lsTblshopproducts[position].garanty, 100, true);
 
             if (_lsTblshopproducts[position].notshopsite)
@@ -73,6 +75,7 @@ namespace brasaren
             }
 
 
+            view.imgshoplogo.SetImageBitmap(null);
             if (_lsTblshopproducts[position].shoplogo != null)
                 if (_lsTblshopproducts[position].shoplogo.Contains("."))
                     Globalfunction.loadlistimage(view.imgshoplogo, _lsTblshopproducts[position].shoplogo, _context, Resource.Drawable.nopic, Resource.Drawable.nopic);

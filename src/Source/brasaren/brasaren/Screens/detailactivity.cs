@@ -804,7 +804,7 @@ namespace brasaren
             }
             catch
             {
-
+                _loadingpb.Visibility = ViewStates.Gone;
             }
 
             if (_lsttblshopproduct != null && _lsttblshopproduct.Count > 0)
@@ -1061,7 +1061,7 @@ namespace brasaren
         }
 
 
-        private void change_price_notification_status()
+        private async void change_price_notification_status()
         {
             var _cuser = globalvar.currentuser(this);
             if (_cuser == null || _cuser.id <= 0)
@@ -1076,9 +1076,13 @@ namespace brasaren
                 update_reminder_icon();
                 try
                 {
-                    var t = DownloadData.changepricenotification(_cuser.email, _cuser.id, _cuser.pass, _currentitem.ID);
+                    var t = await DownloadData.changepricenotification(_cuser.email, _cuser.id, _cuser.pass, _currentitem.ID);
                 }
-                catch { }
+                catch
+                {
+                    _pricenotificationstatus = !_pricenotificationstatus;
+                    update_reminder_icon();
+                }
 
 
 

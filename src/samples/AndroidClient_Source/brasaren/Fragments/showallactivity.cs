@@ -173,7 +173,7 @@ namespace brasaren
                 {
                     case "ok":
                         {
-                            _lstcomments.Clear();
+                            _lstcomments = new List<tblcomment>();
                             _commentpnum = -1;
                             updatecomment(true);
 
@@ -225,7 +225,7 @@ namespace brasaren
                 }
                 else
                 {
-                    _itemcommentadaptor.NotifyItemInserted(_commentpnum * 10);
+                    _itemcommentadaptor.NotifyDataSetChanged();
                 }
             }
             else
@@ -697,12 +697,9 @@ namespace brasaren
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             View row = convertView; // re-use an existing view, if one is available
-            if ((position % 10) == 0)
+            if (row == null)
             {
-                if (row == null)
-                {
-                    row = _context.LayoutInflater.Inflate(Resource.Layout.galaryitem, null);
-                }
+                row = _context.LayoutInflater.Inflate(Resource.Layout.galaryitem, null);
             }
 
             ImageView imggallery = row.FindViewById<ImageView>(Resource.Id.imgview);
