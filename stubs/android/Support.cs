@@ -34,7 +34,6 @@ namespace Android.Support.V7.Widget
             public abstract ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType);
             public abstract void OnBindViewHolder(ViewHolder holder, int position);
             public void NotifyDataSetChanged() { foreach (var r in Attached.ToList()) r.RequestLayout(); }
-            public void NotifyItemInserted(int position) => NotifyDataSetChanged();
             public void NotifyItemRangeInserted(int positionStart, int itemCount) => NotifyDataSetChanged();
         }
 
