@@ -1,5 +1,5 @@
 // Stands in for the Norrario web service (wservice/*.ashx, chartshow.aspx and the images) that the
-// app's DownloadData class talks to; written from the app's callers (src/Synerex/src/DownloadData.cs).
+// app's DownloadData class talks to; written from the app's callers (src/DownloadData.cs).
 // Form POSTs in, JSON (or plain text such as "ok") out; all answers are computed from NorrarioData.
 using System.Collections.Specialized;
 using System.Globalization;
