@@ -54,7 +54,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J29_login_keeps_user_sends_push_status_and_main_shows_the_name()
+        public void login_keeps_user_sends_push_status_and_main_shows_the_name()
         {
             var u = AddUser();
             OpenLogin();
@@ -76,7 +76,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J29_google_button_opens_googleauth_and_its_deep_link_logs_that_user_in()
+        public void google_button_opens_googleauth_and_its_deep_link_logs_that_user_in()
         {
             var u = AddUser();
             OpenLogin();
@@ -96,7 +96,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J29_login_failing_while_online_closes_the_wait_dialog_with_a_toast()
+        public void login_failing_while_online_closes_the_wait_dialog_with_a_toast()
         {
             var u = AddUser();
             OpenLogin();
@@ -107,7 +107,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J29_login_refuses_input_under_5_and_a_wrong_password_with_a_toast()
+        public void login_refuses_input_under_5_and_a_wrong_password_with_a_toast()
         {
             Server.Data.users.Add(new NorrarioServer.User { id = 8, fullname = "a b", mobile = "0912", pass = Hash(Plain) });
             Server.Data.users.Add(new NorrarioServer.User { id = 9, fullname = "c d", mobile = "09123", pass = Hash("1234") });
@@ -126,7 +126,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J30_signup_by_mobile_with_the_sent_code_registers_logs_in_and_closes_to_main()
+        public void signup_by_mobile_with_the_sent_code_registers_logs_in_and_closes_to_main()
         {
             ToStep4("09351112233");
             Assert.Equal(new[] { "لطفا کد دریافتی را وارد کنید", "لطفا مشخصات خود را تکمیل کنید" }, Device.Toasts);
@@ -143,7 +143,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J30_signup_shows_taken_email_and_wrong_code_as_toasts_and_stays_on_the_step()
+        public void signup_shows_taken_email_and_wrong_code_as_toasts_and_stays_on_the_step()
         {
             AddUser();
             OpenLogin();
@@ -163,7 +163,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J30_register_checks_name_and_password_in_the_fields_errors()
+        public void register_checks_name_and_password_in_the_fields_errors()
         {
             ToStep4("09351112233");
             string Err(string id) => Find<EditText>(id).Error;

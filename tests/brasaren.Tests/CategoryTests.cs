@@ -15,7 +15,7 @@ namespace brasaren.Tests
         void OpenCategories() { StartMain(); Device.Click("llmenu"); Device.Click("llmenuitemcat"); }
 
         [Fact]
-        public void J14_categories_drill_down_father_bar_goes_up_and_last_opens_its_list()
+        public void categories_drill_down_father_bar_goes_up_and_last_opens_its_list()
         {
             OpenCategories();
             Assert.IsType<catactivity>(Top);
@@ -44,7 +44,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J14_opened_from_the_main_screen_the_father_bar_goes_back_up_to_that_category()
+        public void opened_from_the_main_screen_the_father_bar_goes_back_up_to_that_category()
         {
             StartMain();
             Device.Click(Title(1));
@@ -62,7 +62,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J14_offline_shows_ButRetry_which_toasts_until_online_then_lists()
+        public void offline_shows_ButRetry_which_toasts_until_online_then_lists()
         {
             StartMain();
             Device.Online = false;

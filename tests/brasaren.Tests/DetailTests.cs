@@ -18,7 +18,7 @@ namespace brasaren.Tests
         static int Rows(string list) => Find<RecyclerView>(list).ChildCount;
 
         [Fact]
-        public void J21_item_from_a_top_list_shows_title_prices_slider_breadcrumb_shops_ads_and_similar()
+        public void item_from_a_top_list_shows_title_prices_slider_breadcrumb_shops_ads_and_similar()
         {
             var item = Item(1);
             StartMain();
@@ -50,7 +50,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J21_item_by_itemid_from_the_push_answer_shows_its_single_price()
+        public void item_by_itemid_from_the_push_answer_shows_its_single_price()
         {
             var item = Item(33);
             Server.Data.pushaction = "defaultitemid=33";
@@ -64,7 +64,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J21_deep_link_to_an_item_without_price_shows_last_price_and_back_goes_to_main()
+        public void deep_link_to_an_item_without_price_shows_last_price_and_back_goes_to_main()
         {
             Device.Open("emallsappitem://item?id=28");
 
@@ -78,7 +78,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J22_tabs_show_ten_properties_three_news_and_ten_comments_with_show_all()
+        public void tabs_show_ten_properties_three_news_and_ten_comments_with_show_all()
         {
             var item = Item(1);
             Device.Open("emallsappitem://item?id=1");
@@ -100,7 +100,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J22_item_with_few_properties_no_news_and_no_comments_hides_show_all()
+        public void item_with_few_properties_no_news_and_no_comments_hides_show_all()
         {
             Device.Open("emallsappitem://item?id=3");
             Device.Click("مشخصات");
@@ -114,7 +114,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J23_new_comment_is_sent_and_the_comments_reload()
+        public void new_comment_is_sent_and_the_comments_reload()
         {
             var user = LogIn();
             Device.Open("emallsappitem://item?id=1");
@@ -130,7 +130,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J23_comment_needs_login_and_a_rejected_comment_shows_a_toast()
+        public void comment_needs_login_and_a_rejected_comment_shows_a_toast()
         {
             Device.Open("emallsappitem://item?id=1");
             Device.Click("نظرات");
@@ -146,7 +146,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J24_bell_reads_the_watch_state_and_toggles_it_on_the_server()
+        public void bell_reads_the_watch_state_and_toggles_it_on_the_server()
         {
             var user = LogIn();
             user.watches.Add(7);
@@ -163,7 +163,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J24_bell_when_logged_out_opens_login()
+        public void bell_when_logged_out_opens_login()
         {
             Device.Open("emallsappitem://item?id=7");
             Device.Click("rlleft");
@@ -171,7 +171,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J25_share_sends_the_item_link_and_chart_loads_its_page()
+        public void share_sends_the_item_link_and_chart_loads_its_page()
         {
             var item = Item(1);
             Device.Open("emallsappitem://item?id=1");
@@ -185,7 +185,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J26_slider_image_opens_the_gallery_at_that_image()
+        public void slider_image_opens_the_gallery_at_that_image()
         {
             Device.Open("emallsappitem://item?id=7");
             Device.Click("imageview#3");

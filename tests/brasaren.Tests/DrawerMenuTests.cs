@@ -20,7 +20,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J9_menu_items_close_the_drawer_and_open_their_screens()
+        public void menu_items_close_the_drawer_and_open_their_screens()
         {
             StartMain();
             Menu("llmenuitemcat");
@@ -47,7 +47,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J10_in_app_browser_switch_is_stored_and_used_for_links()
+        public void in_app_browser_switch_is_stored_and_used_for_links()
         {
             StartMain();
             Device.Click("llmenu");
@@ -65,7 +65,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J11_login_entry_logs_in_through_login_and_out_after_confirm()
+        public void login_entry_logs_in_through_login_and_out_after_confirm()
         {
             Server.Data.users.Add(new NorrarioServer.User { id = 7, fullname = "علی رضایی", email = "ali@example.com", pass = NorrarioServer.Server.Hash("secret123") });
             StartMain();
@@ -88,7 +88,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J12_lottery_join_succeeds_once_then_answers_exist()
+        public void lottery_join_succeeds_once_then_answers_exist()
         {
             var lottery = Server.Data.lotteries.Single(l => l.isactive);
             var user = LogIn();
@@ -139,7 +139,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J13_price_watch_and_last_seen_lists_show_the_users_items()
+        public void price_watch_and_last_seen_lists_show_the_users_items()
         {
             var user = LogIn();
             user.watches.AddRange(new long[] { 3, 1 });

@@ -20,7 +20,7 @@ namespace brasaren.Tests
         void OpenSearch() { StartMain(); Device.Click("llsearch"); }
 
         [Fact]
-        public void J15_category_list_shows_its_items_and_a_sub_category_strip_with_more_and_less()
+        public void category_list_shows_its_items_and_a_sub_category_strip_with_more_and_less()
         {
             Server.Data.pushaction = "defaultcatid=3,cattilte=مد و پوشاک,";   // the push answer opens the category's list
             StartMain();
@@ -32,7 +32,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J15_deep_link_shows_sub_categories_stops_at_the_empty_page_and_an_empty_category_shows_txtnoitem()
+        public void deep_link_shows_sub_categories_stops_at_the_empty_page_and_an_empty_category_shows_txtnoitem()
         {
             OpenList(6);
             Assert.IsType<ListActivity>(Top);
@@ -48,7 +48,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J16_search_mode_searches_500ms_after_typing_and_a_found_category_lists_that_text()
+        public void search_mode_searches_500ms_after_typing_and_a_found_category_lists_that_text()
         {
             OpenSearch();
             Device.Type("txtsearch", "اپل");
@@ -65,7 +65,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J16_a_search_narrowed_to_one_item_still_shows_its_row()
+        public void a_search_narrowed_to_one_item_still_shows_its_row()
         {
             OpenSearch();
             Device.Type("txtsearch", "اپل");
@@ -77,7 +77,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J16_mic_answer_searches_clear_empties_and_back_finishes()
+        public void mic_answer_searches_clear_empties_and_back_finishes()
         {
             OpenSearch();
             Device.Click("imgbutmic");
@@ -95,7 +95,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J16_retyping_restarts_the_delay_and_no_recognizer_shows_a_dialog()
+        public void retyping_restarts_the_delay_and_no_recognizer_shows_a_dialog()
         {
             OpenSearch();
             Device.Type("txtsearch", "ا");
@@ -112,7 +112,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J17_sort_dialog_reloads_in_each_order_and_keeps_the_choice()
+        public void sort_dialog_reloads_in_each_order_and_keeps_the_choice()
         {
             OpenList(6);
             string previous = "پربازدید ترین";
@@ -128,7 +128,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J18_brand_dialog_filters_names_ok_keeps_one_brand_cancel_clears_it()
+        public void brand_dialog_filters_names_ok_keeps_one_brand_cancel_clears_it()
         {
             Server.Data.brands.Find(b => b.ID == 5)!.ID = 40000;   // a brand id above 16 bits
             Server.Data.items.ForEach(i => i.brandid = i.brandid == 5 ? 40000 : i.brandid);
@@ -154,7 +154,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J19_filter_dialog_attributes_only_priced_and_price_range_filter_the_list()
+        public void filter_dialog_attributes_only_priced_and_price_range_filter_the_list()
         {
             Server.Data.filteratts[0].Filteritems[2].ID = 40000;   // "256 گیگابایت", an id above 16 bits
             Server.Data.items.ForEach(i => i.filters = i.filters.Select(f => f == 3 ? 40000 : f).ToList());
@@ -177,7 +177,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J19_price_boxes_take_persian_digits_and_from_above_to_is_refused()
+        public void price_boxes_take_persian_digits_and_from_above_to_is_refused()
         {
             OpenList(6);
             Device.Click("llfiltr");
@@ -200,7 +200,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J20_toolbar_action_cycles_grid_card_list_and_stores_the_mode()
+        public void toolbar_action_cycles_grid_card_list_and_stores_the_mode()
         {
             OpenList(8);
             foreach (var (mode, icon, imageDp) in new[] { (3, "cardflip", 200), (1, "griditem", 100), (2, "listitem", -1) })

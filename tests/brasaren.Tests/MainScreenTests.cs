@@ -15,7 +15,7 @@ namespace brasaren.Tests
         List<string> Query(NorrarioServer.Top t) => Server.Query(t.catid, t.searchstr, t.brandid, t.filter, t.onlyhasprice, t.minprice, t.maxprice, t.sort, t.sortmod).Select(i => Cut(i.Title)).ToList();
 
         [Fact]
-        public void J1_offline_start_shows_retry_until_online()
+        public void offline_start_shows_retry_until_online()
         {
             Device.Online = false;
             Device.Launch();
@@ -30,7 +30,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J2_online_start_shows_slider_top_lists_and_categories()
+        public void online_start_shows_slider_top_lists_and_categories()
         {
             Server.Data.items.First(i => i.ID == 10).visit = 1_000_000;
             var tops = Server.Data.tops;
@@ -54,7 +54,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J3_top_list_item_and_ad_open_their_pages()
+        public void top_list_item_and_ad_open_their_pages()
         {
             StartMain();
 
@@ -74,7 +74,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J4_app_message_ok_opens_its_link()
+        public void app_message_ok_opens_its_link()
         {
             var msg = Server.Data.appmsg;
             Device.Launch();
@@ -106,7 +106,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J5_push_registration_opens_the_item_it_answers()
+        public void push_registration_opens_the_item_it_answers()
         {
             var item = Server.Data.items.First(i => i.ID == 3);
             Server.Data.pushaction = "defaultitemid=3";
@@ -120,7 +120,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J6_tutorial_shows_logo_then_menu_then_nothing()
+        public void tutorial_shows_logo_then_menu_then_nothing()
         {
             Server.Data.appmsg = null;
             var seen = new List<string>();
@@ -146,7 +146,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J7_rate_prompt_yes_opens_store_and_marks_rated()
+        public void rate_prompt_yes_opens_store_and_marks_rated()
         {
             Prefs.Edit().PutInt("runtime", 19).Commit();
             StartMain();
@@ -173,7 +173,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J8_back_closes_drawer_then_needs_a_second_press_within_3_seconds()
+        public void back_closes_drawer_then_needs_a_second_press_within_3_seconds()
         {
             StartMain();
             Device.Click("llmenu");

@@ -27,7 +27,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J31_about_shows_version_opens_contact_and_rules_pages_and_back_finishes()
+        public void about_shows_version_opens_contact_and_rules_pages_and_back_finishes()
         {
             OpenAbout();
             Assert.IsType<about>(Top);
@@ -43,7 +43,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J31_about_toolbar_search_icon_opens_search_mode()
+        public void about_toolbar_search_icon_opens_search_mode()
         {
             OpenAbout();
             Device.Click("llsearch");
@@ -53,7 +53,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J32_slider_and_list_images_load_through_the_disk_cache_and_a_failed_one_shows_noimage()
+        public void slider_and_list_images_load_through_the_disk_cache_and_a_failed_one_shows_noimage()
         {
             var ads = Server.Data.ads.Where(a => a.zoneid == 1).ToList();
             ads[0].imgurl = "images/ads/gone.gif";
@@ -71,7 +71,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J32_cached_image_shows_without_the_server_and_failed_shop_logos_show_nopic()
+        public void cached_image_shows_without_the_server_and_failed_shop_logos_show_nopic()
         {
             var ad = Server.Data.ads.First(a => a.zoneid == 1);
             ad.imgurl = "/images/ads/only-cached.gif";   // the server answers 404

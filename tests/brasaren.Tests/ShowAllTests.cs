@@ -22,7 +22,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J27_shop_sort_tabs_reorder_the_list_and_a_shop_opens_its_link()
+        public void shop_sort_tabs_reorder_the_list_and_a_shop_opens_its_link()
         {
             var offers = Item1.offers;
             OpenDetail("فروشندگان", "llshowallshop");
@@ -47,7 +47,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J27_shop_report_is_sent_and_thanked()
+        public void shop_report_is_sent_and_thanked()
         {
             OpenDetail("فروشندگان", "llshowallshop");
             Device.Click("llgozaresh#2");
@@ -60,7 +60,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J28_all_properties_and_news_and_a_news_row_opens_its_url()
+        public void all_properties_and_news_and_a_news_row_opens_its_url()
         {
             OpenDetail("مشخصات", "llshowallpropertis");
             Assert.Equal(Item1.props.Sum(g => g.atts.Count + 1), Find<RecyclerView>("rclist").ChildCount);
@@ -75,7 +75,7 @@ namespace brasaren.Tests
         }
 
         [Fact]
-        public void J28_all_comments_page_on_and_a_new_comment_reloads_them_and_the_detail()
+        public void all_comments_page_on_and_a_new_comment_reloads_them_and_the_detail()
         {
             OpenDetail("نظرات", "llshowallcomment");
             Assert.Equal(Item1.comments.OrderByDescending(c => c.intime).Select(c => c.commenttext), Column(Resource.Id.txtoldadd));
