@@ -149,8 +149,8 @@ namespace brasaren
             var uri = this.Intent.Data;
             if (uri != null)
             {
-                var cattitle = uri.GetQueryParameter("id");
-                var catid = System.Convert.ToInt64(cattitle);
+                var id = uri.GetQueryParameter("id");
+                var catid = System.Convert.ToInt64(id);
                 LoadList(0, _searchstr, _sort, _sortdirection, catid, _filterstr, _brandid, _onlyhasprice, true, _minprice, _maxprice, _selecrstr);
             } 
             if (Intent.HasExtra("catid"))
