@@ -137,10 +137,10 @@ namespace brasaren
 
         private void loadListActivity(long catid)
         {
-            var o = new Intent(this, typeof(ListActivity));
-            o.PutExtra("catid", catid);
-            o.PutExtra("cattitle", _lsTblCategories.Where(s => s.ID == catid).FirstOrDefault().title);
-            StartActivity(o);
+            var intent = new Intent(this, typeof(ListActivity));
+            intent.PutExtra("catid", catid);
+            intent.PutExtra("cattitle", _lsTblCategories.Where(s => s.ID == catid).FirstOrDefault().title);
+            StartActivity(intent);
         }
 
 

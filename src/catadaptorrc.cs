@@ -30,10 +30,10 @@ namespace brasaren
                 var reqlast = _lsTblCategories[position].islast;
                 if (reqlast)
                 {
-                    Intent trt = new Intent(_context, typeof(ListActivity));
-                    trt.PutExtra("catid", _lsTblCategories[position].ID);
-                    trt.PutExtra("cattitle", _lsTblCategories[position].title);
-                    _context.StartActivity(trt);
+                    Intent intent = new Intent(_context, typeof(ListActivity));
+                    intent.PutExtra("catid", _lsTblCategories[position].ID);
+                    intent.PutExtra("cattitle", _lsTblCategories[position].title);
+                    _context.StartActivity(intent);
                 }
                 else {
                      if (_lsTblCategories[position].ID == 0)
@@ -45,9 +45,9 @@ namespace brasaren
                     }
                     else {
 
-                        Intent trt = new Intent(_context, typeof(catactivity));
-                        trt.PutExtra("catid", _lsTblCategories[position].ID);
-                        _context.StartActivity(trt);
+                        Intent intent = new Intent(_context, typeof(catactivity));
+                        intent.PutExtra("catid", _lsTblCategories[position].ID);
+                        _context.StartActivity(intent);
                     }
                     
                     return; 
@@ -57,19 +57,19 @@ namespace brasaren
                 cat.catclick(_lsTblCategories[position]);
             }
             else {
-                Intent trt = new Intent(_context, typeof(ListActivity));
-                trt.PutExtra("catid", _lsTblCategories[position].ID);
+                Intent intent = new Intent(_context, typeof(ListActivity));
+                intent.PutExtra("catid", _lsTblCategories[position].ID);
                 if (_lsTblCategories[position].findstr != null && _lsTblCategories[position].findstr != "") {
-                    trt.PutExtra("searchincat", _lsTblCategories[position].findstr);
-                    trt.PutExtra("cattitle", _lsTblCategories[position].findstr +"-"+ _lsTblCategories[position].title);
+                    intent.PutExtra("searchincat", _lsTblCategories[position].findstr);
+                    intent.PutExtra("cattitle", _lsTblCategories[position].findstr +"-"+ _lsTblCategories[position].title);
                 }
                 else {
 
-                    trt.PutExtra("cattitle", _lsTblCategories[position].title);
+                    intent.PutExtra("cattitle", _lsTblCategories[position].title);
                 }
 
                 
-                _context.StartActivity(trt);
+                _context.StartActivity(intent);
             }
 
         

@@ -133,9 +133,9 @@ namespace brasaren
         {
             if (!globalvar.startfrommain)
             {
-                Intent activity2 = new Intent(this, typeof(mainactivity));
-                activity2.AddFlags(ActivityFlags.ClearTop | ActivityFlags.NewTask);
-                StartActivity(activity2);
+                Intent intent = new Intent(this, typeof(mainactivity));
+                intent.AddFlags(ActivityFlags.ClearTop | ActivityFlags.NewTask);
+                StartActivity(intent);
                 Finish();
             }
             else
@@ -535,13 +535,13 @@ namespace brasaren
 
         private void _llshowallcomment_Click(object sender, EventArgs e)
         {
-            Intent intentl1 = new Intent(this, typeof(brasaren.showallactivity));
+            Intent intent = new Intent(this, typeof(showallactivity));
 
             var data = JsonConvert.SerializeObject(_lsttblcomment);
-            intentl1.PutExtra("itemcomments", data);
-            intentl1.PutExtra("maintitle", "نظرات " + _currentitem.Title);
-            intentl1.PutExtra("itemid", _currentitem.ID);
-            StartActivityForResult(intentl1, 10);
+            intent.PutExtra("itemcomments", data);
+            intent.PutExtra("maintitle", "نظرات " + _currentitem.Title);
+            intent.PutExtra("itemid", _currentitem.ID);
+            StartActivityForResult(intent, 10);
         }
 
         protected override async void OnActivityResult(int requestCode, Result resultCode, Intent data)
@@ -568,8 +568,8 @@ namespace brasaren
             var _cuser = globalvar.currentuser(this);
             if (_cuser == null || _cuser.id <= 0)
             {
-                Intent activity2 = new Intent(this, typeof(login));
-                StartActivityForResult(activity2, 20);
+                Intent intent = new Intent(this, typeof(login));
+                StartActivityForResult(intent, 20);
             }
             else
             {
@@ -614,23 +614,23 @@ namespace brasaren
         }
         private void _llshowallnews_Click(object sender, EventArgs e)
         {
-            Intent intentl1 = new Intent(this, typeof(brasaren.showallactivity));
+            Intent intent = new Intent(this, typeof(showallactivity));
 
             var data = JsonConvert.SerializeObject(_lstbloutnews);
-            intentl1.PutExtra("itemoutnews", data);
-            intentl1.PutExtra("maintitle", "اخبار " + _currentitem.Title);
-            StartActivity(intentl1);
+            intent.PutExtra("itemoutnews", data);
+            intent.PutExtra("maintitle", "اخبار " + _currentitem.Title);
+            StartActivity(intent);
 
         }
 
         private void _llshowallpropertis_Click(object sender, EventArgs e)
         {
-            Intent intentl1 = new Intent(this, typeof(brasaren.showallactivity));
+            Intent intent = new Intent(this, typeof(showallactivity));
 
             var data = JsonConvert.SerializeObject(_lsTblitempropertiesMain);
-            intentl1.PutExtra("itemperopeties", data);
-            intentl1.PutExtra("maintitle", "مشخصات " + _currentitem.Title);
-            StartActivity(intentl1);
+            intent.PutExtra("itemperopeties", data);
+            intent.PutExtra("maintitle", "مشخصات " + _currentitem.Title);
+            StartActivity(intent);
 
         }
 
@@ -677,14 +677,14 @@ namespace brasaren
         private void _llshowallshop_Click(object sender, EventArgs e)
         {
 
-            Intent intentl1 = new Intent(this, typeof(brasaren.showallactivity));
+            Intent intent = new Intent(this, typeof(showallactivity));
 
             var data = JsonConvert.SerializeObject(_lsttblshopproduct);
-            intentl1.PutExtra("shopproductitems", data);
-            intentl1.PutExtra("itemid", _currentitem.ID);
-            intentl1.PutExtra("maintitle", "فروشندگان " + _currentitem.Title);
+            intent.PutExtra("shopproductitems", data);
+            intent.PutExtra("itemid", _currentitem.ID);
+            intent.PutExtra("maintitle", "فروشندگان " + _currentitem.Title);
 
-            StartActivity(intentl1);
+            StartActivity(intent);
         }
 
 
@@ -1067,8 +1067,8 @@ namespace brasaren
             if (_cuser == null || _cuser.id <= 0)
             {
 
-                Intent activity2 = new Intent(this, typeof(login));
-                StartActivityForResult(activity2, 20);
+                Intent intent = new Intent(this, typeof(login));
+                StartActivityForResult(intent, 20);
             }
             else
             {

@@ -592,9 +592,9 @@ public class mainactivity : Activity
             return;
         }
 
-        Android.Content.Intent t = new Android.Content.Intent(this, typeof(userlistactivity));
-        t.PutExtra("mod", "lastseen");
-        this.StartActivity(t);
+        Android.Content.Intent intent = new Android.Content.Intent(this, typeof(userlistactivity));
+        intent.PutExtra("mod", "lastseen");
+        this.StartActivity(intent);
     }
 
     private void _llmenuitemuserprice_Click(object sender, EventArgs e)
@@ -746,8 +746,8 @@ public class mainactivity : Activity
         {
 
             SetContentView(Resource.Layout.nointernet);
-            Button sholin = FindViewById<Button>(Resource.Id.butretry);
-            sholin.Click += Butretry_Click;
+            Button butretry = FindViewById<Button>(Resource.Id.butretry);
+            butretry.Click += Butretry_Click;
             return;
         }
 
