@@ -31,7 +31,7 @@ namespace brasaren
             }
             pram.Add("uid", uid.ToString());
             pram.Add("did", id);
-            pram.Add("appv", globalvar.appv.ToString());
+            pram.Add("appv", globalvar.appv);
 
 
             List<tblwebsiteaddress> tbladdress = new List<tblwebsiteaddress>();
@@ -240,7 +240,7 @@ namespace brasaren
             {
                 myParams.Add("msgkey", Globalfunction.EncryptAes(msgkey, "YOUR_MSG_KEY"));
             }
-            myParams.Add("appv", globalvar.appv.ToString());
+            myParams.Add("appv", globalvar.appv);
             myParams.Add("tags", lsttagstr);
             myParams.Add("Instanceid", Firebase.Iid.FirebaseInstanceId.Instance.Token);
             myParams.Add("devicename", Build.Manufacturer + " " + Build.Model);
@@ -290,7 +290,7 @@ namespace brasaren
             myParams.Add("uid", uid.ToString());
             myParams.Add("pass", pass);
             myParams.Add("did", id);
-            myParams.Add("appv", globalvar.appv.ToString());
+            myParams.Add("appv", globalvar.appv);
             myParams.Add("lottryid",lottryid.ToString());
             myParams.Add("action", "submit");
 
@@ -323,7 +323,7 @@ namespace brasaren
             var myParams = new System.Collections.Specialized.NameValueCollection();
 
             string id = globalvar.getandroidid(context);
-            myParams.Add("appv", globalvar.appv.ToString());
+            myParams.Add("appv", globalvar.appv);
             myParams.Add("did", id);
             string getlottrylink = globalvar.mainsiteaddress + "wservice/lottoryws.ashx";
 
@@ -362,7 +362,7 @@ namespace brasaren
             }
             myParams.Add("uid", uid.ToString());
             myParams.Add("did", id);
-            myParams.Add("appv", globalvar.appv.ToString());
+            myParams.Add("appv", globalvar.appv);
 
             string getmsglink = globalvar.mainsiteaddress + "wservice/appmsgws.ashx";
 
@@ -400,7 +400,7 @@ namespace brasaren
             }
             myParams.Add("uid", uid.ToString());
             myParams.Add("did", id);
-            myParams.Add("appv", globalvar.appv.ToString());
+            myParams.Add("appv", globalvar.appv);
             if (catid > 0)
             {
                 myParams.Add("catid", catid.ToString());
@@ -444,7 +444,7 @@ namespace brasaren
             }
             myParams.Add("uid", uid.ToString());
             myParams.Add("did", id);
-            myParams.Add("appv", globalvar.appv.ToString());
+            myParams.Add("appv", globalvar.appv);
             myParams.Add("action", "selectcat");
             myParams.Add("catid", catid.ToString());
             string getcatlink = globalvar.mainsiteaddress + "wservice/catlist.ashx";
@@ -517,7 +517,7 @@ namespace brasaren
             var myParams = new System.Collections.Specialized.NameValueCollection();
             myParams.Add("uid", uid.ToString());
             myParams.Add("did", id);
-            myParams.Add("appv", globalvar.appv.ToString());
+            myParams.Add("appv", globalvar.appv);
             pagenum++;
             if (pagenum > 1)
             {
@@ -749,7 +749,7 @@ namespace brasaren
             myParams.Add("id", itemid.ToString());
             myParams.Add("uid", uid.ToString());
             myParams.Add("did", id);
-            myParams.Add("appv", globalvar.appv.ToString());
+            myParams.Add("appv", globalvar.appv);
             string getitemlink = globalvar.mainsiteaddress + "wservice/itemdetail.ashx";
 
 
@@ -981,7 +981,7 @@ namespace brasaren
             }
             myParams.Add("uid", uid.ToString());
             myParams.Add("did", id);
-            myParams.Add("appv", globalvar.appv.ToString());
+            myParams.Add("appv", globalvar.appv);
 
             
 
@@ -1166,7 +1166,7 @@ namespace brasaren
                 string base64emailmobile2 = Globalfunction.Base64EncodeURL(emailmobile);
 
                 myParams.Add("did", id);
-                myParams.Add("appv", globalvar.appv.ToString());
+                myParams.Add("appv", globalvar.appv);
                 myParams.Add("action", "sendconfirmcode");
                 myParams.Add("emailmobile", base64emailmobile2);
                 if (ismobile)
@@ -1218,7 +1218,7 @@ namespace brasaren
                 string base64emailmobile2 = Globalfunction.Base64EncodeURL(emailmobile);
 
                 myParams.Add("did", id);
-                myParams.Add("appv", globalvar.appv.ToString());
+                myParams.Add("appv", globalvar.appv);
                 myParams.Add("action", "confirmcode");
                 myParams.Add("emailmobile", base64emailmobile2);
                 myParams.Add("confirmcode", confirmcode);
@@ -1272,7 +1272,7 @@ namespace brasaren
 
 
                 myParams.Add("did", id);
-                myParams.Add("appv", globalvar.appv.ToString());
+                myParams.Add("appv", globalvar.appv);
                 myParams.Add("action", "registeremailmobile");
                 myParams.Add("emailmobile", base64emailmobile2);
                 myParams.Add("confirmcode", confirmcode);
@@ -1324,7 +1324,7 @@ namespace brasaren
             string id = globalvar.getandroidid(context);
            
             myParams.Add("did", id);
-            myParams.Add("appv", globalvar.appv.ToString());
+            myParams.Add("appv", globalvar.appv);
             myParams.Add("fullname", fullname);
             myParams.Add("email", email);
             myParams.Add("pass", pass);
@@ -1408,7 +1408,7 @@ namespace brasaren
             string id = globalvar.getandroidid(context);
 
             myParams.Add("did", id);
-            myParams.Add("appv", globalvar.appv.ToString());
+            myParams.Add("appv", globalvar.appv);
             myParams.Add("emailmobile", emailmobile);
             myParams.Add("pass", pass);
             myParams.Add("action", "login");

@@ -154,7 +154,7 @@ namespace brasaren
 
                         itemHolder.lbloldprice.Text = Globalfunction.PersianDigit((_lsTblItems[position].pprice / 10).ToString("#,##0"));
 
-                        var f = (float)(_lsTblItems[position].pprice - _lsTblItems[position].minprice) / (float)_lsTblItems[position].pprice * 100;
+                        var f = (float)(_lsTblItems[position].pprice - _lsTblItems[position].minprice) / _lsTblItems[position].pprice * 100;
                         if (f < 1)
                         {
                             f = 1;

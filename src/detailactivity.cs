@@ -399,19 +399,19 @@ namespace brasaren
             var parentnotfix = (LinearLayout)llnotfix.Parent;
             var parentfix = (LinearLayout)llfix.Parent;
 
-            for (int i = 0; i < ((ViewGroup)parentfix).ChildCount; i++)
+            for (int i = 0; i < parentfix.ChildCount; i++)
             {
-                var txt = ((ViewGroup)parentfix).GetChildAt(i).FindViewById<TextView>(Resource.Id.txttitle);
+                var txt = parentfix.GetChildAt(i).FindViewById<TextView>(Resource.Id.txttitle);
                 txt.SetTextColor(Color.Rgb(0, 0, 0));
-                var txt2 = ((ViewGroup)parentnotfix).GetChildAt(i).FindViewById<TextView>(Resource.Id.txttitle);
+                var txt2 = parentnotfix.GetChildAt(i).FindViewById<TextView>(Resource.Id.txttitle);
                 txt2.SetTextColor(Color.Rgb(0, 0, 0));
 
             }
-            var selectedtext = ((View)llfix).FindViewById<TextView>(Resource.Id.txttitle);
+            var selectedtext = llfix.FindViewById<TextView>(Resource.Id.txttitle);
 
             selectedtext.SetTextColor(Color.Rgb(0, 0, 0xFF));
 
-            var selectedtext2 = ((View)llnotfix).FindViewById<TextView>(Resource.Id.txttitle);
+            var selectedtext2 = llnotfix.FindViewById<TextView>(Resource.Id.txttitle);
 
             selectedtext2.SetTextColor(Color.Rgb(0, 0, 0xFF));
         }
@@ -922,7 +922,7 @@ namespace brasaren
             }
             catch (System.Exception se)
             {
-                DownloadData.submitgoogleanalythicerror("error in load item detail itemid=" + _currentitem.ID.ToString() + " erro:" + se.Message.ToString(), true, this);
+                DownloadData.submitgoogleanalythicerror("error in load item detail itemid=" + _currentitem.ID.ToString() + " erro:" + se.Message, true, this);
             }
             if (_currentitem.Title2 != null)
             {
@@ -1174,7 +1174,7 @@ namespace brasaren
             }
 
             // Calculate our offset from the original position
-            var offset = 1f - Java.Lang.Math.Max(((float)(-MinHeaderTranslation - scrollY) / (float)-MinHeaderTranslation), 0f);
+            var offset = 1f - Java.Lang.Math.Max(((float)(-MinHeaderTranslation - scrollY) / -MinHeaderTranslation), 0f);
 
             UpdateTabHead(scrollY);
             UpdateItemsAlpha(offset);

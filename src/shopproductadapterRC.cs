@@ -100,7 +100,7 @@ namespace brasaren
                 view.lbloldprice.Visibility = Android.Views.ViewStates.Visible;
                 view.cvoffpercent.Visibility = Android.Views.ViewStates.Visible;
                 view.lbloldprice.Text = Globalfunction.PersianDigit(((long)(_lsTblshopproducts[position].pprice / 10)).ToString("#,##0"));
-                float xx = ((float)(_lsTblshopproducts[position].pprice - _lsTblshopproducts[position].price) / (float)_lsTblshopproducts[position].pprice) * 100;
+                float xx = ((float)(_lsTblshopproducts[position].pprice - _lsTblshopproducts[position].price) / _lsTblshopproducts[position].pprice) * 100;
                 if (xx < 1)
                     xx = 1;
                 view.txtoffpercent.Text = "٪" + Globalfunction.PersianDigit(Math.Round(xx).ToString());

@@ -54,7 +54,7 @@ namespace brasaren
 			{
                 _isshopproduct = true;
 
-                _maintitle = Globalfunction.Summary((string)Intent.GetStringExtra("maintitle"), 30, true);
+                _maintitle = Globalfunction.Summary(Intent.GetStringExtra("maintitle"), 30, true);
 
                 string shopjson = Intent.GetStringExtra("shopproductitems");
                 _lsttblshopproduct = JsonConvert.DeserializeObject<List<tblshopproduct>>(shopjson);
@@ -69,7 +69,7 @@ namespace brasaren
             {
                 _isproperties = true;
 
-                _maintitle = Globalfunction.Summary((string)Intent.GetStringExtra("maintitle"), 30, true);
+                _maintitle = Globalfunction.Summary(Intent.GetStringExtra("maintitle"), 30, true);
 
                 string properjson = Intent.GetStringExtra("itemperopeties");
                 _lsttblitemproperties = JsonConvert.DeserializeObject<List<tblitemproperties>>(properjson);
@@ -82,7 +82,7 @@ namespace brasaren
             {
                 _isoutnews = true;
 
-                _maintitle = Globalfunction.Summary((string)Intent.GetStringExtra("maintitle"), 30, true);
+                _maintitle = Globalfunction.Summary(Intent.GetStringExtra("maintitle"), 30, true);
 
                 string outjson = Intent.GetStringExtra("itemoutnews");
                 _lsttbloutnews = JsonConvert.DeserializeObject<List<tbloutnews>>(outjson);
@@ -94,7 +94,7 @@ namespace brasaren
             {
                 _iscomment = true;
 
-                _maintitle = Globalfunction.Summary((string)Intent.GetStringExtra("maintitle"), 30, true);
+                _maintitle = Globalfunction.Summary(Intent.GetStringExtra("maintitle"), 30, true);
 
                 _currentitemid = (long)Intent.GetLongExtra("itemid", 0);
 

@@ -14,7 +14,7 @@ using Android.Text;
 
 namespace brasaren
 {
-    [Activity(Label = "login", Theme = "@style/MyTheme", ScreenOrientation = (ScreenOrientation)Android.Content.PM.ScreenOrientation.Portrait)]
+    [Activity(Label = "login", Theme = "@style/MyTheme", ScreenOrientation = Android.Content.PM.ScreenOrientation.Portrait)]
     public class signup : Android.App.Activity
     {
         int currentstep = 1;
