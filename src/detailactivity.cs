@@ -402,18 +402,18 @@ namespace brasaren
             for (int i = 0; i < parentfix.ChildCount; i++)
             {
                 var txt = parentfix.GetChildAt(i).FindViewById<TextView>(Resource.Id.txttitle);
-                txt.SetTextColor(Color.Rgb(0, 0, 0));
+                txt.SetTextColor(Color.Black);
                 var txt2 = parentnotfix.GetChildAt(i).FindViewById<TextView>(Resource.Id.txttitle);
-                txt2.SetTextColor(Color.Rgb(0, 0, 0));
+                txt2.SetTextColor(Color.Black);
 
             }
             var selectedtext = llfix.FindViewById<TextView>(Resource.Id.txttitle);
 
-            selectedtext.SetTextColor(Color.Rgb(0, 0, 0xFF));
+            selectedtext.SetTextColor(Color.Blue);
 
             var selectedtext2 = llnotfix.FindViewById<TextView>(Resource.Id.txttitle);
 
-            selectedtext2.SetTextColor(Color.Rgb(0, 0, 0xFF));
+            selectedtext2.SetTextColor(Color.Blue);
         }
         private void Llcomment_fix_Click(object sender, EventArgs e)
         {

@@ -389,7 +389,7 @@ namespace brasaren
             TextView txttitleselected = llselected.FindViewById<TextView>(Resource.Id.txttitle);
             View vblineselected = llselected.FindViewById<View>(Resource.Id.vwline);
 
-            txttitleselected.SetTextColor(Android.Graphics.Color.Rgb(0,0,255));
+            txttitleselected.SetTextColor(Android.Graphics.Color.Blue);
             llselected.SetBackgroundColor(Android.Graphics.Color.Rgb(234,234,234));
             vblineselected.Visibility = ViewStates.Visible;
         }
