@@ -827,12 +827,10 @@ namespace brasaren
             {
                 st = "";
             }
-            long formprice = fromval;
-            long toprice = toval;
             LoadList(0, _searchstr, sort: _sort, sortdirection: _sortdirection,
                 catid: _catid, filterstr: st, brandid: _brandid,
                 onlyhasprice: _chkonlyhasprice.Checked,
-                minprice: formprice * 10, maxprice: toprice * 10, selectstr: "");
+                minprice: fromval * 10, maxprice: toval * 10, selectstr: "");
         }
 
         async void _butbrands_Click(object sender, EventArgs e)
