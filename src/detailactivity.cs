@@ -315,7 +315,7 @@ namespace brasaren
         {
             try
             {
-                ISharedPreferences mPrefs = GetSharedPreferences("Norrario", 0);
+                ISharedPreferences mPrefs = GetSharedPreferences("Norrario", FileCreationMode.Private);
                 var tutorialshowdetail = mPrefs.GetInt("tutorialshowdetail", 0);
                 tutorialshowdetail = tutorialshowdetail + 1;
                 mPrefs.Edit().PutInt("tutorialshowdetail", tutorialshowdetail).Commit();

@@ -270,7 +270,7 @@ public class mainactivity : Activity
     }
     void load_inapp_brows_status()
     {
-        ISharedPreferences shared = GetSharedPreferences("Norrario", 0);
+        ISharedPreferences shared = GetSharedPreferences("Norrario", FileCreationMode.Private);
         bool inappbrowsstatus = shared.GetBoolean("inappbrows", false);
 
         show_inappbrowsstatus(inappbrowsstatus);
@@ -289,7 +289,7 @@ public class mainactivity : Activity
     }
     private void _swinbrowser_CheckedChange(object sender, Android.Widget.CompoundButton.CheckedChangeEventArgs e)
     {
-        ISharedPreferences shared = GetSharedPreferences("Norrario", 0);
+        ISharedPreferences shared = GetSharedPreferences("Norrario", FileCreationMode.Private);
         shared.Edit().PutBoolean("inappbrows", e.IsChecked).Commit();
         show_inappbrowsstatus(e.IsChecked);
     }
@@ -297,7 +297,7 @@ public class mainactivity : Activity
     {
         try
         {
-            ISharedPreferences shared = GetSharedPreferences("Norrario", 0);
+            ISharedPreferences shared = GetSharedPreferences("Norrario", FileCreationMode.Private);
             int showtutorial = shared.GetInt("tutorialshowmain", 0);
             showtutorial++;
             shared.Edit().PutInt("tutorialshowmain", showtutorial).Commit();
