@@ -355,32 +355,32 @@ namespace brasaren
 
         private void setsorttabvisible(LinearLayout selectedtab)
         {
-            LinearLayout llfavorite = FindViewById<LinearLayout>(Resource.Id.llspeciall);
+            LinearLayout llspeciall = FindViewById<LinearLayout>(Resource.Id.llspeciall);
 
-            TextView txttitlefavorite = llfavorite.FindViewById<TextView>(Resource.Id.txttitle);
-            View vblinefavorite = llfavorite.FindViewById<View>(Resource.Id.vwline);
+            TextView txttitlespeciall = llspeciall.FindViewById<TextView>(Resource.Id.txttitle);
+            View vblinespeciall = llspeciall.FindViewById<View>(Resource.Id.vwline);
 
-            txttitlefavorite.SetTextColor(Android.Graphics.Color.Black);
-            llfavorite.SetBackgroundColor(Android.Graphics.Color.Transparent);
-            vblinefavorite.Visibility = ViewStates.Gone;
+            txttitlespeciall.SetTextColor(Android.Graphics.Color.Black);
+            llspeciall.SetBackgroundColor(Android.Graphics.Color.Transparent);
+            vblinespeciall.Visibility = ViewStates.Gone;
 
-            LinearLayout llnewest = FindViewById<LinearLayout>(Resource.Id.llprice);
+            LinearLayout llprice = FindViewById<LinearLayout>(Resource.Id.llprice);
 
-            TextView txttitlenewest = llnewest.FindViewById<TextView>(Resource.Id.txttitle);
-            View vblinenewest = llnewest.FindViewById<View>(Resource.Id.vwline);
+            TextView txttitleprice = llprice.FindViewById<TextView>(Resource.Id.txttitle);
+            View vblineprice = llprice.FindViewById<View>(Resource.Id.vwline);
 
-            txttitlenewest.SetTextColor(Android.Graphics.Color.Black);
-            llnewest.SetBackgroundColor(Android.Graphics.Color.Transparent);
-            vblinenewest.Visibility = ViewStates.Gone;
+            txttitleprice.SetTextColor(Android.Graphics.Color.Black);
+            llprice.SetBackgroundColor(Android.Graphics.Color.Transparent);
+            vblineprice.Visibility = ViewStates.Gone;
 
-            LinearLayout llturnover = FindViewById<LinearLayout>(Resource.Id.llgaranty);
+            LinearLayout llgaranty = FindViewById<LinearLayout>(Resource.Id.llgaranty);
 
-            TextView txttitleturnover = llturnover.FindViewById<TextView>(Resource.Id.txttitle);
-            View vblineturnover = llturnover.FindViewById<View>(Resource.Id.vwline);
+            TextView txttitlegaranty = llgaranty.FindViewById<TextView>(Resource.Id.txttitle);
+            View vblinegaranty = llgaranty.FindViewById<View>(Resource.Id.vwline);
 
-            txttitleturnover.SetTextColor(Android.Graphics.Color.Black);
-            llturnover.SetBackgroundColor(Android.Graphics.Color.Transparent);
-            vblineturnover.Visibility = ViewStates.Gone;
+            txttitlegaranty.SetTextColor(Android.Graphics.Color.Black);
+            llgaranty.SetBackgroundColor(Android.Graphics.Color.Transparent);
+            vblinegaranty.Visibility = ViewStates.Gone;
 
 
 
