@@ -59,7 +59,7 @@ namespace brasaren
                 string shopjson = Intent.GetStringExtra("shopproductitems");
                 _lsttblshopproduct = JsonConvert.DeserializeObject<List<tblshopproduct>>(shopjson);
 
-                _currentitemid = (long)Intent.GetLongExtra("itemid", 0);
+                _currentitemid = Intent.GetLongExtra("itemid", 0);
                 showallshop();
 
                 DownloadData.submitgoogleanalythicevent("showall", "show all shop", this);
@@ -96,7 +96,7 @@ namespace brasaren
 
                 _maintitle = Globalfunction.Summary(Intent.GetStringExtra("maintitle"), 30, true);
 
-                _currentitemid = (long)Intent.GetLongExtra("itemid", 0);
+                _currentitemid = Intent.GetLongExtra("itemid", 0);
 
 
                 string commentjson = Intent.GetStringExtra("itemcomments");
@@ -144,11 +144,11 @@ namespace brasaren
                 return;
             }
 
-            View companydata = LayoutInflater.Inflate(Resource.Layout.pnewcomment, null);
+            View view = LayoutInflater.Inflate(Resource.Layout.pnewcomment, null);
 
             Android.App.AlertDialog.Builder alert = new Android.App.AlertDialog.Builder(this);
             alert.SetTitle("ثبت نظر");
-            alert.SetView(companydata);
+            alert.SetView(view);
 
             alert.SetPositiveButton("تایید", (c, ev) =>
             {
@@ -158,7 +158,7 @@ namespace brasaren
             {
                 return;
             });
-            _EditTextcomment = companydata.FindViewById<EditText>(Resource.Id.edtnewcomment);
+            _EditTextcomment = view.FindViewById<EditText>(Resource.Id.edtnewcomment);
             alert.Show();
         }
 
