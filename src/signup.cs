@@ -143,13 +143,13 @@ namespace brasaren
             emailmobile = _txtemailmobile.Text;
             _progress = ProgressDialog.Show(this, "", "لطفا کمی صبر کنید");
 
-            string xres = await DownloadData.register_sendconfirmcode(this, emailmobile,ismobile);
+            string res = await DownloadData.register_sendconfirmcode(this, emailmobile,ismobile);
             _progress.Cancel();
-            if (xres == "error")
+            if (res == "error")
             {
                 Toast.MakeText(this, "خطا در ثبت", ToastLength.Long).Show();
             }   
-            else if (xres == "ok")
+            else if (res == "ok")
             {
                 currentstep = currentstep + 1;
                 activestep();
@@ -157,7 +157,7 @@ namespace brasaren
             }
             else
             {
-                Toast.MakeText(this, xres, ToastLength.Long).Show();
+                Toast.MakeText(this, res, ToastLength.Long).Show();
             }
         }
         string emailmobile;
@@ -168,13 +168,13 @@ namespace brasaren
 
             _progress = ProgressDialog.Show(this, "", "لطفا کمی صبر کنید");
 
-            string xres = await DownloadData.register_confirmcode(this, confirmcode:confirmcode, ismobile: ismobile, emailmobile: emailmobile);
+            string res = await DownloadData.register_confirmcode(this, confirmcode:confirmcode, ismobile: ismobile, emailmobile: emailmobile);
             _progress.Cancel();
-            if (xres == "error")
+            if (res == "error")
             {
                 Toast.MakeText(this, "خطا در ثبت", ToastLength.Long).Show();
             }   
-            else if (xres == "ok")
+            else if (res == "ok")
             {
                 currentstep = currentstep + 1;
                 activestep();
@@ -182,7 +182,7 @@ namespace brasaren
             }
             else
             {
-                Toast.MakeText(this, xres, ToastLength.Long).Show();
+                Toast.MakeText(this, res, ToastLength.Long).Show();
             }
         }
         private void _chkshowpass_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
@@ -232,20 +232,20 @@ namespace brasaren
                 return;
             _progress = ProgressDialog.Show(this, "", "لطفا کمی صبر کنید");
 
-            string xres = await DownloadData.register_emailmobile(this, emailmobile: emailmobile,  confirmcode: confirmcode, fullname: _txtfullname.Text, pass: _txtpass.Text, ismobile: ismobile);
+            string res = await DownloadData.register_emailmobile(this, emailmobile: emailmobile,  confirmcode: confirmcode, fullname: _txtfullname.Text, pass: _txtpass.Text, ismobile: ismobile);
             _progress.Cancel();
-            if (xres == "error")
+            if (res == "error")
             {
                 Toast.MakeText(this, "خطا در ثبت", ToastLength.Long).Show();
             }
-            else if (xres == "ok")
+            else if (res == "ok")
             {
-                var xuser = await DownloadData.loginuser(this, emailmobile, Globalfunction.GenerateHash(_txtpass.Text));
+                var user = await DownloadData.loginuser(this, emailmobile, Globalfunction.GenerateHash(_txtpass.Text));
                 _progress.Cancel();
 
-                if (xuser != null && xuser.id > 0)
+                if (user != null && user.id > 0)
                 {
-                    globalvar.saveuser(xuser, this);
+                    globalvar.saveuser(user, this);
                     Finish();
                 }
                 else
@@ -256,7 +256,7 @@ namespace brasaren
             }
             else
             {
-                Toast.MakeText(this, xres, ToastLength.Long).Show();
+                Toast.MakeText(this, res, ToastLength.Long).Show();
             }
         }
         private bool isonline()
