@@ -150,8 +150,7 @@ DataPaths = new[] { "/googleauth" })]
             {
                 Android.Net.ConnectivityManager cm = (Android.Net.ConnectivityManager)GetSystemService(ConnectivityService);
                 Android.Net.NetworkInfo activeNetwork = cm.ActiveNetworkInfo;
-                bool isOnline = activeNetwork.IsConnected;
-                return isOnline;
+                return activeNetwork.IsConnected;
             }
             catch (Exception)
             {
