@@ -44,8 +44,7 @@ namespace brasaren
             _cvbug.Click += _cvmail_Click;
             _llruls.Click += _llruls_Click;
 
-            var h = new Handler();
-            h.Post(foothertoolbar);
+            new Handler().Post(foothertoolbar);
         }
         void foothertoolbar()
         {

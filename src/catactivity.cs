@@ -71,8 +71,7 @@ namespace brasaren
             LoadList(_fatherid);
             _catlistrc.RequestFocus();
 
-            var h = new Handler();
-            h.Post(foothertoolbar);
+            new Handler().Post(foothertoolbar);
         }
         void foothertoolbar()
         {
@@ -118,12 +117,11 @@ namespace brasaren
         {
             try
             {
-                var transaction = (ConnectivityManager)GetSystemService(Context.ConnectivityService);
-                var activenetworkinfo = transaction.ActiveNetworkInfo;
-                bool isonline = activenetworkinfo.IsConnected;
+                var connectivityManager = (ConnectivityManager)GetSystemService(Context.ConnectivityService);
+                var activenetworkinfo = connectivityManager.ActiveNetworkInfo;
 
 
-                return isonline; ;
+                return activenetworkinfo.IsConnected;
             }
             catch (System.Exception)
             {
