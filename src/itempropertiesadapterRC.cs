@@ -19,11 +19,11 @@ namespace brasaren
         public int uplimit=0;
         public int downlimit=0;
 
-        public itempropertiesadapterRC(Activity contex, List<tblitemproperties> lsTblitempropertieses)
+        public itempropertiesadapterRC(Activity context, List<tblitemproperties> lsTblitempropertieses)
         {
 
             _lsTblitempropertieses = lsTblitempropertieses;
-            _context = contex;
+            _context = context;
         }
 
 
