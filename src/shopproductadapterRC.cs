@@ -35,7 +35,7 @@ namespace brasaren
         {
             var linki = globalvar.mainsiteaddress.Substring(0, globalvar.mainsiteaddress.Length - 1) + _lsTblshopproducts[position].buyurl;
             DownloadData.submitgoogleanalythicevent("buy", linki, _context);
-            DownloadData.submitgoogleanalythicview("buyfromsite", _context); ;
+            DownloadData.submitgoogleanalythicview("buyfromsite", _context);
             firebaseanalythiccls.uploadanalythicdata(_context, _lsTblshopproducts[position].shopid.ToString(), _lsTblshopproducts[position].shoptitle,
               "", "", "begincheckout");
             Globalfunction.openlinlk(linki, _lsTblshopproducts[position].tell, _context);
@@ -56,7 +56,7 @@ namespace brasaren
             view.llmain.Alpha = 1;
             view.txtshoptitle.Text = _lsTblshopproducts[position].shoptitle;
             view.txtlocation.Text = _lsTblshopproducts[position].shoplocation;
-            view.txtprice.Text = _lsTblshopproducts[position].price <= 0 ? "" : string.Format("{0} تومان", Globalfunction.PersianDigit(((long)(_lsTblshopproducts[position].price / 10)).ToString("#,##0")));
+            view.txtprice.Text = _lsTblshopproducts[position].price <= 0 ? "" : string.Format("{0} تومان", Globalfunction.PersianDigit((_lsTblshopproducts[position].price / 10).ToString("#,##0")));
             if (_lsTblshopproducts[position].itemtitle != null)
                 view.txtitemtitle.Text = Globalfunction.Summary(_lsTblshopproducts[position].itemtitle, 45, true) ;
             else
@@ -99,11 +99,11 @@ namespace brasaren
             {
                 view.lbloldprice.Visibility = Android.Views.ViewStates.Visible;
                 view.cvoffpercent.Visibility = Android.Views.ViewStates.Visible;
-                view.lbloldprice.Text = Globalfunction.PersianDigit(((long)(_lsTblshopproducts[position].pprice / 10)).ToString("#,##0"));
-                float xx = ((float)(_lsTblshopproducts[position].pprice - _lsTblshopproducts[position].price) / _lsTblshopproducts[position].pprice) * 100;
-                if (xx < 1)
-                    xx = 1;
-                view.txtoffpercent.Text = "٪" + Globalfunction.PersianDigit(Math.Round(xx).ToString());
+                view.lbloldprice.Text = Globalfunction.PersianDigit((_lsTblshopproducts[position].pprice / 10).ToString("#,##0"));
+                float percent = ((float)(_lsTblshopproducts[position].pprice - _lsTblshopproducts[position].price) / _lsTblshopproducts[position].pprice) * 100;
+                if (percent < 1)
+                    percent = 1;
+                view.txtoffpercent.Text = "٪" + Globalfunction.PersianDigit(Math.Round(percent).ToString());
             }
             else
             {
