@@ -1017,12 +1017,12 @@ namespace brasaren
 
 
 
-        public static async Task<bool> changepricenotification(string email, long uid, string hashoass, long itemid)
+        public static async Task<bool> changepricenotification(string email, long uid, string hashpass, long itemid)
         {
             var myParams = new System.Collections.Specialized.NameValueCollection();
             myParams.Add("email", email);
             myParams.Add("uid", uid.ToString());
-            myParams.Add("pass", hashoass);
+            myParams.Add("pass", hashpass);
             myParams.Add("itemid", itemid.ToString());
             myParams.Add("action", "addtolist");
             string getvlink = globalvar.mainsiteaddress + "wservice/users.ashx";
@@ -1048,12 +1048,12 @@ namespace brasaren
             }
         }
 
-        public static async Task<bool> checkitemuser(string email, long uid, string hashoass, long itemid)
+        public static async Task<bool> checkitemuser(string email, long uid, string hashpass, long itemid)
         {
             var myParams = new System.Collections.Specialized.NameValueCollection();
             myParams.Add("email", email);
             myParams.Add("uid", uid.ToString());
-            myParams.Add("pass", hashoass);
+            myParams.Add("pass", hashpass);
             myParams.Add("itemid", itemid.ToString());
             myParams.Add("action", "checkitemuser");
             string getvlink = globalvar.mainsiteaddress + "wservice/users.ashx";
@@ -1163,12 +1163,12 @@ namespace brasaren
 
                 string id = globalvar.getandroidid(context);
 
-                string base64emailmobile2 = Globalfunction.Base64EncodeURL(emailmobile);
+                string base64emailmobile = Globalfunction.Base64EncodeURL(emailmobile);
 
                 myParams.Add("did", id);
                 myParams.Add("appv", globalvar.appv);
                 myParams.Add("action", "sendconfirmcode");
-                myParams.Add("emailmobile", base64emailmobile2);
+                myParams.Add("emailmobile", base64emailmobile);
                 if (ismobile)
                 {
                     myParams.Add("ismobile", "1");
@@ -1215,12 +1215,12 @@ namespace brasaren
 
                 string id = globalvar.getandroidid(context);
 
-                string base64emailmobile2 = Globalfunction.Base64EncodeURL(emailmobile);
+                string base64emailmobile = Globalfunction.Base64EncodeURL(emailmobile);
 
                 myParams.Add("did", id);
                 myParams.Add("appv", globalvar.appv);
                 myParams.Add("action", "confirmcode");
-                myParams.Add("emailmobile", base64emailmobile2);
+                myParams.Add("emailmobile", base64emailmobile);
                 myParams.Add("confirmcode", confirmcode);
                 if (ismobile)
                 {
@@ -1268,13 +1268,13 @@ namespace brasaren
 
                 string id = globalvar.getandroidid(context);
 
-                string base64emailmobile2 = Globalfunction.Base64EncodeURL(emailmobile);
+                string base64emailmobile = Globalfunction.Base64EncodeURL(emailmobile);
 
 
                 myParams.Add("did", id);
                 myParams.Add("appv", globalvar.appv);
                 myParams.Add("action", "registeremailmobile");
-                myParams.Add("emailmobile", base64emailmobile2);
+                myParams.Add("emailmobile", base64emailmobile);
                 myParams.Add("confirmcode", confirmcode);
                 myParams.Add("fullname", fullname);
                 myParams.Add("pass", pass);
@@ -1513,10 +1513,10 @@ namespace brasaren
             {
                 ext = ext.Substring(1);
             }
-            string filename2 = Path.GetFileName(url);
+            string filename = Path.GetFileName(url);
 
 
-            string savepath = Path.Combine(globalvar.appsavepath, filename2);
+            string savepath = Path.Combine(globalvar.appsavepath, filename);
             byte[] img = new byte[] { };
             if (!Directory.Exists(globalvar.appsavepath))
             {
@@ -1530,8 +1530,7 @@ namespace brasaren
             {
                 using (WebClient webClient = new WebClient())
                 {
-                    byte[] responseBytes = await webClient.DownloadDataTaskAsync(url);
-                    img = responseBytes;
+                    img = await webClient.DownloadDataTaskAsync(url);
                 }
             }
             if (img.Length != 0)
@@ -1573,8 +1572,7 @@ namespace brasaren
             {
                 using (WebClient webClient = new WebClient())
                 {
-                    byte[] responseBytes = await webClient.DownloadDataTaskAsync(url);
-                    img = responseBytes;
+                    img = await webClient.DownloadDataTaskAsync(url);
                 }
             }
             if (img.Length != 0) {
