@@ -377,7 +377,6 @@ namespace brasaren
         private void settabvisible(LinearLayout selectedll)
         {
 
-            var width = Resources.DisplayMetrics.Xdpi / 3;
             FrameLayout.LayoutParams imgParams = new FrameLayout.LayoutParams(selectedll.Width,
                 Globalfunction.getdpval(3, this)
                 );
@@ -811,10 +810,10 @@ namespace brasaren
             {
                 _txtshopstitle.Text = string.Format("فروشندگان ({0})", Globalfunction.PersianDigit(_lsttblshopproduct.Count.ToString()));
 
-                var aadaptor = new shopproductadapterRC(_lsttblshopproduct.Take(3).ToList(), _currentitem.ID, this);
+                var adaptor = new shopproductadapterRC(_lsttblshopproduct.Take(3).ToList(), _currentitem.ID, this);
 
                 _rcshops.SetLayoutManager(new LinearLayoutManager(this));
-                _rcshops.SetAdapter(aadaptor);
+                _rcshops.SetAdapter(adaptor);
                 if (_lsttblshopproduct.Count <= 3)
                 {
                     _llshowallshop.Visibility = ViewStates.Gone;
@@ -954,13 +953,13 @@ namespace brasaren
             var max = string.Format("{0} تومان", Globalfunction.PersianDigit((_currentitem.maxprice / 10).ToString("#,##0")));
             if (_currentitem.minprice > 0 && _currentitem.minprice != _currentitem.maxprice && _currentitem.offercount > 0)
             {
-                _txtpricefrom.Text = string.Format( "{0}",min);
-                _txtpriceto.Text = string.Format("{0}", max);
+                _txtpricefrom.Text = min;
+                _txtpriceto.Text = max;
                 _txtpricestopto.Visibility = ViewStates.Visible;
             }
             else if (_currentitem.minprice > 0 && _currentitem.minprice == _currentitem.maxprice && _currentitem.offercount > 0)
             {
-                _txtpricefrom.Text = string.Format("{0}", min);
+                _txtpricefrom.Text = min;
                 _txtpricestopto.Visibility = ViewStates.Gone;
             }
             else
@@ -971,7 +970,7 @@ namespace brasaren
                 if (_currentitem.maxprice > 0)
                 {
                     _txtpricefrom.Text = " آخرین قیمت:";
-                    _txtpriceto.Text = string.Format("{0}", max);
+                    _txtpriceto.Text = max;
                     _txtpriceto.SetTextColor(Color.Gray);
                     _txtpriceto.Visibility = ViewStates.Visible;
                 }
@@ -1076,7 +1075,7 @@ namespace brasaren
                 update_reminder_icon();
                 try
                 {
-                    var t = await DownloadData.changepricenotification(_cuser.email, _cuser.id, _cuser.pass, _currentitem.ID);
+                    await DownloadData.changepricenotification(_cuser.email, _cuser.id, _cuser.pass, _currentitem.ID);
                 }
                 catch
                 {
@@ -1129,7 +1128,6 @@ namespace brasaren
             _llheadback.Alpha = offset;
             _txttoolbarheadtitle.Alpha = offset;
             
-            _imgtoolbarright.Alpha = offset;
             _imgtoolbarright.Alpha = offset;
             _imgtoolbarright_mask.Alpha = (1 - offset);
 
