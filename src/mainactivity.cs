@@ -97,26 +97,26 @@ public class mainactivity : Activity
         {
             s = s.Replace(",", "");
 
-            string s1 = s.Substring(s.IndexOf("defaultitemid=") + "defaultitemid=".Length);
+            string itemid = s.Substring(s.IndexOf("defaultitemid=") + "defaultitemid=".Length);
             Android.Content.Intent i = new Android.Content.Intent(this, typeof(detailactivity));
-            i.PutExtra("itemid", s1);
+            i.PutExtra("itemid", itemid);
             this.StartActivity(i);
             this.OverridePendingTransition(Android.Resource.Animation.FadeIn, Android.Resource.Animation.FadeOut);
         }
         else if (s.Contains("defaultcatid="))
         {
-            int l = s.IndexOf(",", s.IndexOf("defaultcatid=")) - s.IndexOf("defaultcatid=") - "defaultcatid=".Length;
-            string s2 = s.Substring(s.IndexOf("defaultcatid=") + "defaultcatid=".Length, l);
+            int length = s.IndexOf(",", s.IndexOf("defaultcatid=")) - s.IndexOf("defaultcatid=") - "defaultcatid=".Length;
+            string catid = s.Substring(s.IndexOf("defaultcatid=") + "defaultcatid=".Length, length);
 
 
 
-            l = s.IndexOf(",", s.IndexOf("cattilte=")) - s.IndexOf("cattilte=") - "cattilte=".Length;
-            string s3 = s.Substring(s.IndexOf("cattilte=") + "cattilte=".Length, l);
+            length = s.IndexOf(",", s.IndexOf("cattilte=")) - s.IndexOf("cattilte=") - "cattilte=".Length;
+            string cattitle = s.Substring(s.IndexOf("cattilte=") + "cattilte=".Length, length);
 
 
             Android.Content.Intent i = new Android.Content.Intent(this, typeof(ListActivity));
-            i.PutExtra("catid", Convert.ToInt64( s2));
-            i.PutExtra("cattitle", s3);
+            i.PutExtra("catid", Convert.ToInt64( catid));
+            i.PutExtra("cattitle", cattitle);
             this.StartActivity(i);
         }
 
