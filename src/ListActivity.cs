@@ -627,8 +627,8 @@ namespace brasaren
                 return;
             }
             int layouheight= _itemlistRC.GetChildAt(0).Height - _itemlistRC.Height;
-            int denta = System.Math.Abs((layouheight) - _itemlistRC.ScrollY);
-            if (denta < 500 && _loadingpb.Visibility == ViewStates.Gone)
+            int delta = System.Math.Abs((layouheight) - _itemlistRC.ScrollY);
+            if (delta < 500 && _loadingpb.Visibility == ViewStates.Gone)
             {
                 LoadList((short)(_currentpage + 1), _searchstr, sort: _sort, 
                     sortdirection:_sortdirection, catid: _catid, filterstr:_filterstr, brandid: _brandid,
@@ -1264,9 +1264,9 @@ namespace brasaren
         int catstarty, catendy;
         private void calculatecatviewstatustouch()
         {
-            double i = (catendtime - catstarttime).TotalMilliseconds;
-            int k = System.Math.Abs(catendy - catstarty);
-            double velocity = k / i;
+            double duration = (catendtime - catstarttime).TotalMilliseconds;
+            int distance = System.Math.Abs(catendy - catstarty);
+            double velocity = distance / duration;
             if (velocity<0.7)
             {
                 LinearLayout.LayoutParams lParams2 = (LinearLayout.LayoutParams)_llcatlist.LayoutParameters;
