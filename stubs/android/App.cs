@@ -66,7 +66,6 @@ namespace Android.App
         public void SetContentView(int layoutResID)
         {
             ContentView = LayoutInflater.Inflate(layoutResID, null);
-            ContentView.AttachedActivity = this;
         }
 
         public T FindViewById<T>(int id) where T : View => ContentView?.FindViewById<T>(id);

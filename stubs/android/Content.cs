@@ -49,9 +49,8 @@ namespace Android.Content
 
     public class ContextWrapper : Context
     {
-        public ContextWrapper(Context baseContext) { BaseContext = baseContext; }
-        internal Context BaseContext { get; private set; }
-        protected virtual void AttachBaseContext(Context newBase) => BaseContext = newBase;
+        public ContextWrapper(Context baseContext) { }
+        protected virtual void AttachBaseContext(Context newBase) { }
     }
 
     public class Intent : Java.Lang.Object

@@ -51,7 +51,6 @@ namespace Android.Util
         public int WidthPixels { get; set; } = 1080;
         public int HeightPixels { get; set; } = 1920;
         public float Density { get; set; } = 3f;
-        public float Xdpi { get; set; } = 420f;
     }
 }
 
@@ -63,7 +62,6 @@ namespace Android.Provider
         {
             public const string AndroidId = "android_id";
             public static string GetString(Android.Content.ContentResolver resolver, string name) => name == AndroidId ? Device.AndroidId : null;
-            public static long GetLong(Android.Content.ContentResolver resolver, string name) => long.TryParse(GetString(resolver, name), out var v) ? v : 0;
         }
     }
 }

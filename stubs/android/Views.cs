@@ -38,9 +38,7 @@ namespace Android.Views
 
         public View(Context context) { Context = context; }
 
-        internal Android.App.Activity AttachedActivity;
         internal ViewGroup ParentGroup;
-        IOnTouchListener _touchListener;
         ViewTreeObserver _observer;
 
         public Context Context { get; }
@@ -65,7 +63,6 @@ namespace Android.Views
         internal int BackgroundResource { get; private set; }
 
         public event EventHandler Click;
-        internal bool HasClickListener => Click != null;
         internal virtual bool PerformClick()
         {
             if (Click == null) return false;
@@ -89,7 +86,7 @@ namespace Android.Views
         public T FindViewById<T>(int id) where T : View => Find(id) as T;
         internal virtual View Find(int id) => Id == id ? this : null;
 
-        public void SetOnTouchListener(IOnTouchListener listener) => _touchListener = listener;
+        public void SetOnTouchListener(IOnTouchListener listener) { }
         public void SetBackgroundResource(int resid) => BackgroundResource = resid;
         public void SetBackgroundColor(Android.Graphics.Color color) { }
         public void StartAnimation(Android.Views.Animations.Animation animation) { }

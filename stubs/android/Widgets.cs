@@ -55,8 +55,7 @@ namespace Android.Widget
         public float TextSize { get; set; }
         public GravityFlags Gravity { get; set; }
         public PaintFlags PaintFlags { get; set; }
-        internal Color TextColor;
-        public void SetTextColor(Color color) => TextColor = color;
+        public void SetTextColor(Color color) { }
 
         public event EventHandler<TextChangedEventArgs> TextChanged;
         public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
