@@ -10,12 +10,12 @@ if (args.Length < 1)
     Console.Error.WriteLine("usage: dotnet run --project example -- <server-url> [deep-link]");
     return 2;
 }
-string server = args[0].EndsWith("/") ? args[0] : args[0] + "/";
+string serverUrl = args[0].EndsWith("/") ? args[0] : args[0] + "/";
 string dataDir = Environment.GetEnvironmentVariable("NORRARIO_DEVICE_DATA") ?? Path.Combine(Path.GetTempPath(), "norrario-device");
 
 Device.Boot(typeof(brasaren.mainactivity).Assembly, dataDir);
-brasaren.globalvar.mainsiteaddress = server;
-var address = new brasaren.tblwebsiteaddress { mainaddress = server, starttime = DateTime.Now, endtime = DateTime.Now.AddYears(1), settodefault = true };
+brasaren.globalvar.mainsiteaddress = serverUrl;
+var address = new brasaren.tblwebsiteaddress { mainaddress = serverUrl, starttime = DateTime.Now, endtime = DateTime.Now.AddYears(1), settodefault = true };
 Device.AppContext.GetSharedPreferences("Norrario", FileCreationMode.Private).Edit()
     .PutString("extraaddress", JsonConvert.SerializeObject(new[] { address })).Commit();
 

@@ -45,7 +45,7 @@ namespace Android.Support.V7.Widget
         public RecyclerView(Context context) : base(context) { }
 
         Adapter _adapter;
-        LayoutManager _layout;
+        LayoutManager _layoutManager;
         bool _layoutPending;
         readonly List<ViewHolder> _holders = new List<ViewHolder>();
 
@@ -58,9 +58,9 @@ namespace Android.Support.V7.Widget
             RequestLayout();
         }
 
-        public void SetLayoutManager(LayoutManager layout)
+        public void SetLayoutManager(LayoutManager layoutManager)
         {
-            _layout = layout;
+            _layoutManager = layoutManager;
             _holders.Clear();
             RequestLayout();
         }
@@ -70,7 +70,7 @@ namespace Android.Support.V7.Widget
 
         internal void RequestLayout()
         {
-            if (_layoutPending || _adapter == null || _layout == null) return;
+            if (_layoutPending || _adapter == null || _layoutManager == null) return;
             _layoutPending = true;
             Device.Looper.Enqueue(0, Layout, null);
         }
@@ -78,7 +78,7 @@ namespace Android.Support.V7.Widget
         void Layout()
         {
             _layoutPending = false;
-            if (_adapter == null || _layout == null) return;
+            if (_adapter == null || _layoutManager == null) return;
             RemoveAllViews();
             var adapter = _adapter;
             for (int position = 0; position < adapter.ItemCount; position++)

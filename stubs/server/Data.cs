@@ -20,7 +20,7 @@ public class NorrarioData
     // state made by requests
     public Dictionary<string, string> pendingcodes = new();   // emailmobile -> confirm code
     public List<Seen> seen = new();                            // item views, oldest first
-    public List<Device> devices = new();
+    public List<PushDevice> devices = new();
     public List<Report> reports = new();
 }
 
@@ -101,5 +101,5 @@ public class User
 }
 
 public class Seen { public long uid, itemid; public string did = ""; public DateTime time; }
-public class Device { public long uid; public string did = "", tags = "", instanceid = "", devicename = "", isopenbyuser = "", appv = ""; public DateTime time; }
+public class PushDevice { public long uid; public string did = "", tags = "", instanceid = "", devicename = "", isopenbyuser = "", appv = ""; public DateTime time; }
 public class Report { public long exitemid; public string comment = ""; public DateTime intime; }

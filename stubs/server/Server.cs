@@ -1,4 +1,4 @@
-// Stands in for the Norrario web service (wservice/*.ashx, chartshow.aspx and the images) that the
+// Stands in for the Norrario web service (wservice/*.ashx, chartshow.aspx, appmsg.aspx and the images) that the
 // app's DownloadData class talks to; written from the app's callers (src/DownloadData.cs).
 // Form POSTs in, JSON (or plain text such as "ok") out; all answers are computed from NorrarioData.
 using System.Collections.Specialized;
@@ -134,13 +134,13 @@ public class Server : IDisposable
         long minprice = 0, long maxprice = 0, string? sort = null, string? sortdi = null)
     {
         var tree = catid > 0 ? Tree(catid) : null;
-        var fl = (filter ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
+        var filterIds = (filter ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
             .Select(x => long.TryParse(x, out var v) ? v : -1).ToList();
         search = search?.Trim();
         var q = Data.items.Where(i => (tree == null || tree.Contains(i.catid))
             && (string.IsNullOrEmpty(search) || i.Title.Contains(search, StringComparison.OrdinalIgnoreCase))
             && (brandid <= 0 || i.brandid == brandid)
-            && fl.All(i.filters.Contains)                               // every filter item must match
+            && filterIds.All(i.filters.Contains)                               // every filter item must match
             && (!hasprice || i.MinPrice() > 0)
             && (minprice <= 0 && maxprice <= 0 || i.MinPrice() > 0 && (minprice <= 0 || i.MinPrice() >= minprice)
                 && (maxprice <= 0 || i.MinPrice() <= maxprice)));
@@ -177,7 +177,7 @@ public class Server : IDisposable
     static List<T> Page<T>(IEnumerable<T> list, long page, long per) => per <= 0 ? list.ToList() : list.Skip((int)(page * per)).Take((int)per).ToList();
 
     // answer of wservice/<name>.ashx: string = plain text, other = JSON, null = 404
-    object? Ashx(string name, NameValueCollection f, string self)
+    object? Ashx(string name, NameValueCollection f, string baseUrl)
     {
         string act = S(f, "action");
         long catid = L(f, "catid"), uid = L(f, "uid");
@@ -185,9 +185,9 @@ public class Server : IDisposable
         switch (name)
         {
             case "maininit":
-                return Data.addresses.Where(a => a.mainaddress != self)
+                return Data.addresses.Where(a => a.mainaddress != baseUrl)
                     .Select(a => new Address { mainaddress = a.mainaddress, starttime = a.starttime, endtime = a.endtime })
-                    .Append(new Address { mainaddress = self, starttime = DateTime.Today, endtime = DateTime.Today.AddYears(1), settodefault = true })
+                    .Append(new Address { mainaddress = baseUrl, starttime = DateTime.Today, endtime = DateTime.Today.AddYears(1), settodefault = true })
                     .ToList();
 
             case "toplist":
@@ -212,11 +212,11 @@ public class Server : IDisposable
                             minprice = priced.Select(i => i.MinPrice()).DefaultIfEmpty(0).Min()
                         };
                     case "itemcat":
-                        var path = new List<object>();
+                        var breadcrumb = new List<object>();
                         item = FindItem(L(f, "itemid"));
                         for (var c = item == null ? null : FindCat(item.catid); c != null; c = c.fatherid == c.ID ? null : FindCat(c.fatherid))
-                            path.Add(CatOut(c));
-                        return path;
+                            breadcrumb.Add(CatOut(c));
+                        return breadcrumb;
                     case "selectcat":
                         var cat = FindCat(catid);
                         return cat == null ? "null" : CatOut(cat);
@@ -321,14 +321,14 @@ public class Server : IDisposable
             case "appmsgws":   // a relative page address of the message is served by this server
                 if (Data.appmsg == null) return "";
                 return new AppMsg { id = Data.appmsg.id, title = Data.appmsg.title, isquestion = Data.appmsg.isquestion, message = Data.appmsg.message,
-                    urladdress = Data.appmsg.urladdress.StartsWith("http") ? Data.appmsg.urladdress : self + Data.appmsg.urladdress,
+                    urladdress = Data.appmsg.urladdress.StartsWith("http") ? Data.appmsg.urladdress : baseUrl + Data.appmsg.urladdress,
                     okactionurl = Data.appmsg.okactionurl, cancelaction = Data.appmsg.cancelaction };
 
             case "apppush":
                 if (act != "insertupdate") return null;
-                string dev = S(f, "did");
-                var d = Data.devices.Find(x => x.did == dev);
-                if (d == null) Data.devices.Add(d = new Device { did = dev });
+                string deviceid = S(f, "did");
+                var d = Data.devices.Find(x => x.did == deviceid);
+                if (d == null) Data.devices.Add(d = new PushDevice { did = deviceid });
                 d.uid = uid; d.tags = S(f, "tags"); d.instanceid = S(f, "Instanceid"); d.devicename = S(f, "devicename");
                 d.isopenbyuser = S(f, "isopenbyuser"); d.appv = S(f, "appv"); d.time = DateTime.Now;
                 return string.IsNullOrEmpty(Data.pushaction) ? "ok" : Data.pushaction;
