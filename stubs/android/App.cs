@@ -1,5 +1,5 @@
 // Stand-in of Mono.Android's Android.App (activities, fragments, dialogs) and of
-// Android.Support.V7.App; the device behaviour behind them is in Device.cs.
+// Android.Support.V4.App and V7.App; the device behaviour behind them is in Device.cs.
 using System;
 using System.Collections.Generic;
 using Android.Content;

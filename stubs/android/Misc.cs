@@ -1,6 +1,6 @@
 // Stand-in of Mono.Android's Android.Graphics, Android.Net, Android.Animation, Android.Speech and
-// Android.Resource, and of Calligraphy, Plugin.GoogleAnalytics and Firebase (which only record
-// what they are sent, for the screen print).
+// Android.Resource, and of Calligraphy (which passes the context through), Plugin.GoogleAnalytics
+// and Firebase (which only record what they are sent, for the screen print).
 using System;
 using System.Collections.Generic;
 using System.Linq;
