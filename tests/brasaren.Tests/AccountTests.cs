@@ -9,11 +9,11 @@ namespace brasaren.Tests
 {
     public class AccountTests : AppTest
     {
-        const string Plain = "secret123", Wrong = "اطلاعات وارد شده صحیح نمی باشد در صورتی که عضو ایمالز نیستید از قسمت ثبت نام ،حساب خود را فعال کنید";
+        const string Password = "secret123", WrongLoginToast = "اطلاعات وارد شده صحیح نمی باشد در صورتی که عضو ایمالز نیستید از قسمت ثبت نام ،حساب خود را فعال کنید";
 
         NorrarioServer.User AddUser()
         {
-            var u = new NorrarioServer.User { id = 7, fullname = "سارا احمدی", email = "sara@example.com", mobile = "09121234567", pass = Hash(Plain) };
+            var u = new NorrarioServer.User { id = 7, fullname = "سارا احمدی", email = "sara@example.com", mobile = "09121234567", pass = Hash(Password) };
             Server.Data.users.Add(u);
             return u;
         }
@@ -34,7 +34,7 @@ namespace brasaren.Tests
             Device.Click("cvlogin");
         }
 
-        void ToStep4(string mobile)
+        void ToSignupDetailsStep(string mobile)
         {
             OpenLogin();
             Device.Click("cvsignin");
@@ -63,12 +63,12 @@ namespace brasaren.Tests
             Device.Check("chkshowpass");
             Assert.Equal(InputTypes.ClassText | InputTypes.TextVariationPassword, Find<EditText>("txtpass").InputType);
 
-            LogInWith(u.mobile, Plain);
+            LogInWith(u.mobile, Password);
 
             Assert.IsType<mainactivity>(Top);
             Assert.Single(Device.Activities);
             Assert.Equal(u.id, Saved.id);
-            Assert.Equal(Hash(Hash(Plain)), Saved.pass);
+            Assert.Equal(Hash(Hash(Password)), Saved.pass);
             Assert.Contains(Server.Data.devices, d => d.uid == u.id && d.did == Device.AndroidId);
             Device.Click("llmenu");
             Assert.Equal(u.fullname, Text("txtloginuser"));
@@ -85,13 +85,13 @@ namespace brasaren.Tests
             Assert.StartsWith("browser: " + Url, link);
             Assert.EndsWith("/googleauth.aspx?fromapp=1", link);
 
-            Device.Open("ir.norrario.app:/googleauth?user=" + Uri.EscapeDataString(JsonConvert.SerializeObject(new { u.email, pass = Plain })));
+            Device.Open("ir.norrario.app:/googleauth?user=" + Uri.EscapeDataString(JsonConvert.SerializeObject(new { u.email, pass = Password })));
             Assert.Null(Saved);
             Assert.Contains(u.email, Screen);
             Device.PressDialog("positive");
 
             Assert.Equal(u.fullname, Saved.fullname);
-            Assert.Equal(Hash(Hash(Plain)), Saved.pass);
+            Assert.Equal(Hash(Hash(Password)), Saved.pass);
             Assert.Single(Device.Activities, a => a is login);
         }
 
@@ -101,7 +101,7 @@ namespace brasaren.Tests
             var u = AddUser();
             OpenLogin();
             Server.Stop();
-            LogInWith(u.mobile, Plain);
+            LogInWith(u.mobile, Password);
             Assert.DoesNotContain("لطفا کمی صبر کنید", Screen);
             Assert.Equal("خطا در دریافت اطلاعات لطفا دوباره تلاش کنید", Assert.Single(Device.Toasts));
         }
@@ -109,14 +109,14 @@ namespace brasaren.Tests
         [Fact]
         public void login_refuses_input_under_5_and_a_wrong_password_with_a_toast()
         {
-            Server.Data.users.Add(new NorrarioServer.User { id = 8, fullname = "a b", mobile = "0912", pass = Hash(Plain) });
+            Server.Data.users.Add(new NorrarioServer.User { id = 8, fullname = "a b", mobile = "0912", pass = Hash(Password) });
             Server.Data.users.Add(new NorrarioServer.User { id = 9, fullname = "c d", mobile = "09123", pass = Hash("1234") });
             Server.Data.users.Add(new NorrarioServer.User { id = 10, fullname = "e f", mobile = "09124", pass = Hash("12345") });
             OpenLogin();
-            LogInWith("0912", Plain);
+            LogInWith("0912", Password);
             LogInWith("09123", "1234");
             LogInWith("09124", "12346");
-            Assert.Equal(new[] { Wrong, Wrong, Wrong }, Device.Toasts);
+            Assert.Equal(new[] { WrongLoginToast, WrongLoginToast, WrongLoginToast }, Device.Toasts);
             Assert.IsType<login>(Top);
             Assert.Null(Saved);
             Assert.DoesNotContain(Server.Data.devices, d => d.uid > 0);
@@ -128,7 +128,7 @@ namespace brasaren.Tests
         [Fact]
         public void signup_by_mobile_with_the_sent_code_registers_logs_in_and_closes_to_main()
         {
-            ToStep4("09351112233");
+            ToSignupDetailsStep("09351112233");
             Assert.Equal(new[] { "لطفا کد دریافتی را وارد کنید", "لطفا مشخصات خود را تکمیل کنید" }, Device.Toasts);
 
             Register("علی رضایی", "pass1234", "pass1234");
@@ -165,7 +165,7 @@ namespace brasaren.Tests
         [Fact]
         public void register_checks_name_and_password_in_the_fields_errors()
         {
-            ToStep4("09351112233");
+            ToSignupDetailsStep("09351112233");
             string Err(string id) => Find<EditText>(id).Error;
 
             Register("abcdef", "12345", "12345");

@@ -7,7 +7,7 @@ namespace brasaren.Tests
 {
     public class CategoryTests : AppTest
     {
-        List<string> Shown() { var rc = Find<RecyclerView>("cathermrltview"); return Enumerable.Range(0, rc.ChildCount).Select(i => rc.GetChildAt(i).FindViewById<TextView>(Resource.Id.txttitle).Text).ToList(); }
+        List<string> ShownTitles() { var rc = Find<RecyclerView>("cathermrltview"); return Enumerable.Range(0, rc.ChildCount).Select(i => rc.GetChildAt(i).FindViewById<TextView>(Resource.Id.txttitle).Text).ToList(); }
         List<string> Children(long id) => Server.Data.categories.Where(c => c.fatherid == id).Select(c => c.title).ToList();
         static bool FatherBarShown => Top.FindViewById<LinearLayout>(Resource.Id.linearfather).IsShown;
         string Title(long id) => Server.Data.categories.First(c => c.ID == id).title;
@@ -19,16 +19,16 @@ namespace brasaren.Tests
         {
             OpenCategories();
             Assert.IsType<catactivity>(Top);
-            Assert.Equal(Children(0), Shown());
+            Assert.Equal(Children(0), ShownTitles());
             Assert.False(FatherBarShown);
 
             Device.Click(Title(1));
             Device.Click(Title(5));
-            Assert.Equal(Children(5), Shown());
+            Assert.Equal(Children(5), ShownTitles());
             Assert.Equal(Title(5), Text("txtfather"));
 
             Device.Click("linearfather");
-            Assert.Equal(Children(1), Shown());
+            Assert.Equal(Children(1), ShownTitles());
             Assert.Equal(Title(1), Text("txtfather"));
 
             Device.Click(Title(8));
@@ -39,7 +39,7 @@ namespace brasaren.Tests
 
             Device.Back();
             Device.Click("linearfather");
-            Assert.Equal(Children(0), Shown());
+            Assert.Equal(Children(0), ShownTitles());
             Assert.False(FatherBarShown);
         }
 
@@ -49,15 +49,15 @@ namespace brasaren.Tests
             StartMain();
             Device.Click(Title(1));
             Assert.IsType<catactivity>(Top);
-            Assert.Equal(Children(1), Shown());
+            Assert.Equal(Children(1), ShownTitles());
             Assert.False(FatherBarShown);
 
             Device.Click(Title(5));
-            Assert.Equal(Children(5), Shown());
+            Assert.Equal(Children(5), ShownTitles());
             Assert.Equal(Title(5), Text("txtfather"));
 
             Device.Click("linearfather");
-            Assert.Equal(Children(1), Shown());
+            Assert.Equal(Children(1), ShownTitles());
             Assert.False(FatherBarShown);
         }
 
@@ -76,7 +76,7 @@ namespace brasaren.Tests
 
             Device.Online = true;
             Device.Click("ButRetry");
-            Assert.Equal(Children(0), Shown());
+            Assert.Equal(Children(0), ShownTitles());
         }
     }
 }

@@ -8,41 +8,41 @@ namespace brasaren.Tests
 {
     public class DrawerMenuTests : AppTest
     {
-        static bool Open(Android.App.Activity main) => main.FindViewById<Android.Support.V4.Widget.DrawerLayout>(Resource.Id.drmenu).IsDrawerOpen((int)GravityFlags.Right);
+        static bool DrawerOpen(Android.App.Activity main) => main.FindViewById<Android.Support.V4.Widget.DrawerLayout>(Resource.Id.drmenu).IsDrawerOpen((int)GravityFlags.Right);
 
-        static void Menu(string item)
+        static void ClickMenuItem(string item)
         {
             Device.Click("llmenu");
             var main = Top;
-            Assert.True(Open(main));
+            Assert.True(DrawerOpen(main));
             Device.Click(item);
-            Assert.False(Open(main));
+            Assert.False(DrawerOpen(main));
         }
 
         [Fact]
         public void menu_items_close_the_drawer_and_open_their_screens()
         {
             StartMain();
-            Menu("llmenuitemcat");
+            ClickMenuItem("llmenuitemcat");
             Assert.IsType<catactivity>(Top);
             Device.Back();
-            Menu("llmenuitemmostvisit");
+            ClickMenuItem("llmenuitemmostvisit");
             Assert.Equal("پربازدید ترین ها", Top.FindViewById<TextView>(Resource.Id.txtheadtitle).Text);
             Assert.Equal(Server.Data.items.Count, Find<RecyclerView>("itemlistRC").ChildCount);
             Device.Back();
-            Menu("llmenuitemsearch");
+            ClickMenuItem("llmenuitemsearch");
             Assert.True(Find<EditText>("txtsearch").IsShown);
             Device.Back();
             Device.Click("llsearch");
             Assert.True(Find<EditText>("txtsearch").IsShown);
             Device.Back();
-            Menu("llmenuitemaboutus");
+            ClickMenuItem("llmenuitemaboutus");
             Assert.IsType<about>(Top);
             Device.Back();
-            Menu("llmenuitemshoprequest");
+            ClickMenuItem("llmenuitemshoprequest");
             Device.Click("llmenu");
             Device.Click("llmenuemallsshare");
-            Assert.True(Open(Top));
+            Assert.True(DrawerOpen(Top));
             Assert.Equal(new[] { "browser: " + Url + "ShopRequest", "browser: http://norrario.example/app/?tag=inapp" }, Device.Outside);
         }
 
@@ -69,7 +69,7 @@ namespace brasaren.Tests
         {
             Server.Data.users.Add(new NorrarioServer.User { id = 7, fullname = "علی رضایی", email = "ali@example.com", pass = NorrarioServer.Server.Hash("secret123") });
             StartMain();
-            Menu("lluserlogin");
+            ClickMenuItem("lluserlogin");
             Assert.IsType<login>(Top);
             Device.Type("txtemail", "ali@example.com");
             Device.Type("txtpass", "secret123");
@@ -102,7 +102,7 @@ namespace brasaren.Tests
             Device.PressDialog("positive");
             Assert.Equal("ثبت نام شما با موفقیت انجام شد", Device.Toasts.Last());
             Assert.Equal(new[] { user.id }, lottery.entries);
-            Menu("llmenuitemghore");
+            ClickMenuItem("llmenuitemghore");
             Device.PressDialog("positive");
             Assert.Equal("ثبت نام شما قبلا انجام شده است", Device.Toasts.Last());
             Assert.Single(lottery.entries);
@@ -113,7 +113,7 @@ namespace brasaren.Tests
         {
             LogIn();
             StartMain();
-            Menu("llmenuitemghore");
+            ClickMenuItem("llmenuitemghore");
             Device.Online = false;
             Device.PressDialog("positive");
 
@@ -124,7 +124,7 @@ namespace brasaren.Tests
         public void Lottery_join_logged_out_asks_login_and_no_active_lottery_hides_item()
         {
             StartMain();
-            Menu("llmenuitemghore");
+            ClickMenuItem("llmenuitemghore");
             Device.PressDialog("positive");
 
             Assert.StartsWith("برای شرکت در قرعه کشی لطفا وارد شوید", Device.Toasts.Last());
@@ -146,11 +146,11 @@ namespace brasaren.Tests
             foreach (var id in new long[] { 5, 8 }) Server.Data.seen.Add(new NorrarioServer.Seen { uid = user.id, itemid = id });
             StartMain();
 
-            Menu("llmenuitemuserprice");
+            ClickMenuItem("llmenuitemuserprice");
             Assert.IsType<userlistactivity>(Top);
             Assert.Equal(new[] { 3L, 1L }.Select(Title), Rows());
             Device.Back();
-            Menu("llmenuitemlastseen");
+            ClickMenuItem("llmenuitemlastseen");
             Assert.Equal(new[] { Title(8), Title(5) }, Rows());
         }
 
@@ -172,9 +172,9 @@ namespace brasaren.Tests
         {
             StartMain();
             var entries = new[] { "llmenuitemuserprice", "llmenuitemlastseen" };
-            foreach (var entry in entries) { Menu(entry); Assert.IsType<login>(Top); Device.Back(); }
+            foreach (var entry in entries) { ClickMenuItem(entry); Assert.IsType<login>(Top); Device.Back(); }
             LogIn();
-            foreach (var entry in entries) { Menu(entry); Assert.True(Find<TextView>("TextViewNoitem").IsShown); Device.Back(); }
+            foreach (var entry in entries) { ClickMenuItem(entry); Assert.True(Find<TextView>("TextViewNoitem").IsShown); Device.Back(); }
         }
     }
 }

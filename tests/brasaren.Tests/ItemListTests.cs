@@ -9,12 +9,12 @@ namespace brasaren.Tests
     public class ItemListTests : AppTest
     {
         static RecyclerView Rc(int id) => Top.FindViewById<RecyclerView>(id);
-        static List<string> Rows(int rc = Resource.Id.itemlistRC, int text = Resource.Id.lbltitle) =>
-            Enumerable.Range(0, Rc(rc).ChildCount).Select(i => Rc(rc).GetChildAt(i).FindViewById<TextView>(text).Text).ToList();
+        static List<string> Rows(int listId = Resource.Id.itemlistRC, int textId = Resource.Id.lbltitle) =>
+            Enumerable.Range(0, Rc(listId).ChildCount).Select(i => Rc(listId).GetChildAt(i).FindViewById<TextView>(textId).Text).ToList();
         static List<string> Titles(IEnumerable<NorrarioServer.Item> items) => items.Select(i => Globalfunction.Summary(i.Title, 50, true)).ToList();
         static List<string> Texts(string group) { var g = Find<ViewGroup>(group); return Enumerable.Range(0, g.ChildCount).Select(i => ((TextView)g.GetChildAt(i)).Text).ToList(); }
         List<string> Cats(Func<NorrarioServer.Category, bool> which) => Server.Data.categories.Where(which).Select(c => c.title).ToList();
-        static int CatListHeight() { Device.Click("llshowmore"); Device.Wait(300); return Find<LinearLayout>("llcatlist").Height; }
+        static int ToggleCatListHeight() { Device.Click("llshowmore"); Device.Wait(300); return Find<LinearLayout>("llcatlist").Height; }
 
         void OpenList(long catid) { StartMain(); Device.Open("emallsappcats://cats?id=" + catid); }
         void OpenSearch() { StartMain(); Device.Click("llsearch"); }
@@ -28,7 +28,7 @@ namespace brasaren.Tests
             Assert.Equal(Titles(Server.Query(3, sort: "visit", sortdi: "desc")), Rows());
             Assert.Equal(Cats(c => c.fatherid == 3), Rows(Resource.Id.catlist, Resource.Id.txttitle));
             int less = Find<LinearLayout>("llshowmore").Height, more = Device.Display.HeightPixels;
-            Assert.Equal(new[] { less, more, less }, new[] { CatListHeight(), CatListHeight(), CatListHeight() });
+            Assert.Equal(new[] { less, more, less }, new[] { ToggleCatListHeight(), ToggleCatListHeight(), ToggleCatListHeight() });
         }
 
         [Fact]
@@ -116,13 +116,13 @@ namespace brasaren.Tests
         {
             OpenList(6);
             string previous = "پربازدید ترین";
-            foreach (var (option, sort, di) in new[] { ("گران ترین", "price", "desc"), ("ارزان ترین", "price", "asc"), ("بیشترین تخفیف", "discount", "desc"), ("پربازدید ترین", "visit", "") })
+            foreach (var (option, sort, direction) in new[] { ("گران ترین", "price", "desc"), ("ارزان ترین", "price", "asc"), ("بیشترین تخفیف", "discount", "desc"), ("پربازدید ترین", "visit", "") })
             {
                 Device.Click("llsort");
                 Assert.True(Find<RadioButton>(previous).Checked);
                 Device.Check(option);
                 Device.PressDialog("positive");
-                Assert.Equal(Titles(Server.Query(6, sort: sort, sortdi: di)), Rows());
+                Assert.Equal(Titles(Server.Query(6, sort: sort, sortdi: direction)), Rows());
                 previous = option;
             }
         }
@@ -130,7 +130,7 @@ namespace brasaren.Tests
         [Fact]
         public void brand_dialog_filters_names_ok_keeps_one_brand_cancel_clears_it()
         {
-            Server.Data.brands.Find(b => b.ID == 5)!.ID = 40000;   // a brand id above 16 bits
+            Server.Data.brands.Find(b => b.ID == 5).ID = 40000;   // a brand id above short.MaxValue
             Server.Data.items.ForEach(i => i.brandid = i.brandid == 5 ? 40000 : i.brandid);
             OpenList(6);
             Device.Click("llbrand");
@@ -156,7 +156,7 @@ namespace brasaren.Tests
         [Fact]
         public void filter_dialog_attributes_only_priced_and_price_range_filter_the_list()
         {
-            Server.Data.filteratts[0].Filteritems[2].ID = 40000;   // "256 گیگابایت", an id above 16 bits
+            Server.Data.filteratts[0].Filteritems[2].ID = 40000;   // "256 گیگابایت", an id above short.MaxValue
             Server.Data.items.ForEach(i => i.filters = i.filters.Select(f => f == 3 ? 40000 : f).ToList());
             OpenList(6);
             Device.Click("llfiltr");
@@ -203,7 +203,7 @@ namespace brasaren.Tests
         public void toolbar_action_cycles_grid_card_list_and_stores_the_mode()
         {
             OpenList(8);
-            foreach (var (mode, icon, imageDp) in new[] { (3, "cardflip", 200), (1, "griditem", 100), (2, "listitem", -1) })
+            foreach (var (mode, icon, imageDp) in new[] { (3, "cardflip", 200), (1, "griditem", 100), (2, "listitem", ViewGroup.LayoutParams.MatchParent) })
             {
                 Device.Click("llaction");
                 Assert.Equal(mode, Prefs.GetInt("listviewmode", 0));

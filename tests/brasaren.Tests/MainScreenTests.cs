@@ -8,11 +8,11 @@ namespace brasaren.Tests
 {
     public class MainScreenTests : AppTest
     {
-        static string Fa(long n) => string.Concat(n.ToString("#,##0").Select(c => char.IsDigit(c) ? (char)('۰' + c - '0') : c));
+        static string FaGrouped(long n) => string.Concat(n.ToString("#,##0").Select(c => char.IsDigit(c) ? (char)('۰' + c - '0') : c));
         static TextView Cell(RecyclerView list, int row, int id) => list.GetChildAt(row).FindViewById<TextView>(id);
         static List<string> Titles(RecyclerView list) => Enumerable.Range(0, list.ChildCount).Select(i => Cell(list, i, Resource.Id.lbltitle).Text).ToList();
         static string Cut(string title) => title.Length > 50 ? title.Substring(0, 50) + "..." : title;
-        List<string> Query(NorrarioServer.Top t) => Server.Query(t.catid, t.searchstr, t.brandid, t.filter, t.onlyhasprice, t.minprice, t.maxprice, t.sort, t.sortmod).Select(i => Cut(i.Title)).ToList();
+        List<string> TopTitles(NorrarioServer.Top t) => Server.Query(t.catid, t.searchstr, t.brandid, t.filter, t.onlyhasprice, t.minprice, t.maxprice, t.sort, t.sortmod).Select(i => Cut(i.Title)).ToList();
 
         [Fact]
         public void offline_start_shows_retry_until_online()
@@ -38,16 +38,16 @@ namespace brasaren.Tests
             StartMain();
 
             Assert.Equal(Server.Data.ads.Count(a => a.zoneid == 1), Find<LinearLayout>("lldots").ChildCount);
-            var rows = Find<RecyclerView>("rctops");
-            Assert.Equal(tops.Select(t => t.maintitle), Enumerable.Range(0, rows.ChildCount).Select(i => Cell(rows, i, Resource.Id.txttoptitle).Text));
-            var items = rows.GetChildAt(0).FindViewById<RecyclerView>(Resource.Id.rctoitemdetail);
-            Assert.Equal(Query(tops[0]).Take(10), Titles(items));
-            Assert.Equal("بدون قیمت", Cell(items, 0, Resource.Id.lblprice).Text);
-            Assert.Equal(Fa(second.MinPrice() / 10) + " تومان", Cell(items, 1, Resource.Id.lblprice).Text);
-            var old = Cell(items, 1, Resource.Id.lbloldprice);
-            Assert.Equal(Fa(second.pprice / 10), old.Text);
+            var topLists = Find<RecyclerView>("rctops");
+            Assert.Equal(tops.Select(t => t.maintitle), Enumerable.Range(0, topLists.ChildCount).Select(i => Cell(topLists, i, Resource.Id.txttoptitle).Text));
+            var firstTopItems = topLists.GetChildAt(0).FindViewById<RecyclerView>(Resource.Id.rctoitemdetail);
+            Assert.Equal(TopTitles(tops[0]).Take(10), Titles(firstTopItems));
+            Assert.Equal("بدون قیمت", Cell(firstTopItems, 0, Resource.Id.lblprice).Text);
+            Assert.Equal(FaGrouped(second.MinPrice() / 10) + " تومان", Cell(firstTopItems, 1, Resource.Id.lblprice).Text);
+            var old = Cell(firstTopItems, 1, Resource.Id.lbloldprice);
+            Assert.Equal(FaGrouped(second.pprice / 10), old.Text);
             Assert.True(old.IsShown && (old.PaintFlags & Android.Graphics.PaintFlags.StrikeThruText) != 0);
-            Assert.Equal("٪" + Fa((long)Math.Round(second.Discount() * 100)), Cell(items, 1, Resource.Id.txtoffpercent).Text);
+            Assert.Equal("٪" + FaGrouped((long)Math.Round(second.Discount() * 100)), Cell(firstTopItems, 1, Resource.Id.txtoffpercent).Text);
             Assert.Equal(Server.Data.categories.Count(c => c.fatherid == 0), Find<RecyclerView>("rccat").ChildCount);
             Assert.Equal(1, Prefs.GetInt("runtime", 0));
             Assert.Contains(Server.Data.addresses[0].mainaddress, Prefs.GetString("extraaddress", ""));
@@ -61,7 +61,7 @@ namespace brasaren.Tests
             Device.Click("txtshowall#3");
             Assert.IsType<ListActivity>(Top);
             Assert.Equal(ViewStates.Gone, Top.FindViewById<LinearLayout>(Resource.Id.llcontrols).Visibility);
-            Assert.Equal(Query(Server.Data.tops[2]), Titles(Find<RecyclerView>("itemlistRC")));
+            Assert.Equal(TopTitles(Server.Data.tops[2]), Titles(Find<RecyclerView>("itemlistRC")));
             Device.Back();
             Device.Click("txttoptitle#1");
             Assert.IsType<ListActivity>(Top);

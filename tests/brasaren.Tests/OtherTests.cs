@@ -33,7 +33,7 @@ namespace brasaren.Tests
             Assert.IsType<about>(Top);
             Assert.Equal("نسخه " + Device.Manifest.VersionName, Text("txtversion"));
 
-            foreach (var card in new[] { "cvmail", "cvcall", "cvbug", "llruls" }) Device.Click(card);
+            foreach (var id in new[] { "cvmail", "cvcall", "cvbug", "llruls" }) Device.Click(id);
 
             Assert.Equal(4, Device.Outside.Count(o => o.StartsWith("browser: " + Url)));
             Assert.Equal(3, Device.Outside.Count(o => o.EndsWith("/%D8%AA%D9%85%D8%A7%D8%B3")));

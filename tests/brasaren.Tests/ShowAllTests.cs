@@ -10,7 +10,7 @@ namespace brasaren.Tests
     public class ShowAllTests : AppTest
     {
         NorrarioServer.Item Item1 => Server.Data.items.Find(i => i.ID == 1);
-        string Shop(NorrarioServer.Offer o) => Server.Data.shops.Find(s => s.shopid == o.shopid).shoptitle;
+        string ShopTitle(NorrarioServer.Offer o) => Server.Data.shops.Find(s => s.shopid == o.shopid).shoptitle;
         static List<string> Column(int id) => Enumerable.Range(0, Find<RecyclerView>("rclist").ChildCount).Select(r => RowText("rclist", r, id)).ToList();
 
         void OpenDetail(string tab, string showall)
@@ -26,23 +26,23 @@ namespace brasaren.Tests
         {
             var offers = Item1.offers;
             OpenDetail("فروشندگان", "llshowallshop");
-            Assert.Equal(offers.Select(Shop), Column(Resource.Id.txtshoptitle));
+            Assert.Equal(offers.Select(ShopTitle), Column(Resource.Id.txtshoptitle));
 
             Device.Click("قیمت");
             var byPrice = offers.OrderBy(o => o.islock).ThenBy(o => o.price).ToList();
-            Assert.Equal(byPrice.Select(Shop), Column(Resource.Id.txtshoptitle));
+            Assert.Equal(byPrice.Select(ShopTitle), Column(Resource.Id.txtshoptitle));
 
             Device.Click("فروشگاه ویژه");
             var bySpecial = offers.OrderBy(o => o.islock).ThenByDescending(o => o.specialprice).ThenBy(o => o.price);
-            Assert.Equal(bySpecial.Select(Shop), Column(Resource.Id.txtshoptitle));
+            Assert.Equal(bySpecial.Select(ShopTitle), Column(Resource.Id.txtshoptitle));
 
             Device.Click("گارانتی");
             var shops = Column(Resource.Id.txtshoptitle);
             var noGuarantee = offers.Single(o => o.garanty == null && !o.islock);
-            Assert.Equal(new[] { Shop(noGuarantee), Shop(offers.Single(o => o.islock)) }, shops.TakeLast(2));
+            Assert.Equal(new[] { ShopTitle(noGuarantee), ShopTitle(offers.Single(o => o.islock)) }, shops.TakeLast(2));
 
             Device.Click(Find<RecyclerView>("rclist").GetChildAt(0));
-            var first = offers.First(o => Shop(o) == shops[0]);
+            var first = offers.First(o => ShopTitle(o) == shops[0]);
             Assert.Equal("browser: " + Url + "Shop/Go/" + first.id, Device.Outside.Last());
         }
 
